@@ -1,0 +1,10 @@
+public enum EmoteType
+{
+	/// <summary>
+	/// The first entry is the default for an unset field.
+	/// </summary>
+	GREETINGS,
+	IDLE,
+	INTEREST,
+	NOPE,
+}

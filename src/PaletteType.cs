@@ -1,0 +1,9 @@
+public enum PaletteType
+{
+	/// <summary>
+	/// Normal is the default for an unset field.
+	/// </summary>
+	Normal,
+	Night,
+	Red,
+}

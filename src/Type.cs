@@ -1,0 +1,10 @@
+using UnityEngine;
+
+[System.Serializable]
+public enum Type
+{
+	EMPTY,
+	NUMBER,
+	STONE,
+	POWERUP
+}
