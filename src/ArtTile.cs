@@ -19,7 +19,7 @@ public class ArtTile : Tile
 	/// Rebinds this tile to a new slot, or to a rigged value when the slot is null, then picks
 	/// artwork for number tiles only.
 	/// </summary>
-	public override void SetSlot(Slot newSlot, int rigVal = 0, Type rigType = 0)
+	public override void SetSlot(Slot newSlot, int rigVal = 0, SlotType rigType = 0)
 	{
 		// Only clear the old slot's back-reference if it still points here, so a tile that already
 		// took the slot is not unlinked.
@@ -31,7 +31,7 @@ public class ArtTile : Tile
 		
 		counting = false;
 		
-		Type type = Type.EMPTY;
+		SlotType type = SlotType.EMPTY;
 		int value = 0;
 		if (slot != null) {
 			value = slot.value;
@@ -39,11 +39,11 @@ public class ArtTile : Tile
 			slot.tile = this;
 		} else if (rigVal != 0) {
 			value = rigVal;
-			type = (rigType == Type.EMPTY) ? Type.NUMBER : rigType;
+			type = (rigType == SlotType.EMPTY) ? SlotType.NUMBER : rigType;
 		}
 
 		// Non-number tiles keep their previous materials and artIndex untouched.
-		if (type != Type.NUMBER) return;
+		if (type != SlotType.NUMBER) return;
 
 		artIndex = -1;
 		if (value == 1) {

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 public enum BuildType {
-	DEFAULT, DEMO, AMAZON
+	DEFAULT, DEMO, AMAZON, IOS, ANDROID, GEARVR, Android_Amazon, Android_Google, Android_Kindle, PlayStore, Amazon, AmazonGameCircle, AmazonStore, xiaomi
 }
 
 public class BuildManager {
@@ -16,6 +16,12 @@ public class BuildManager {
 				default:
 					return BuildType.DEFAULT;
 			}
+		}
+	}
+
+	public static BuildVariant variant {
+		get {
+			return (BuildVariant)BuildManagerSettings.buildVariant;
 		}
 	}
 }

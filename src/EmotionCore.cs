@@ -38,7 +38,7 @@ public class EmotionCore : VoSingleton<EmotionCore> {
 	}
 	
 	void Update () {
-		if (Threes.state != GameState.IDLE && Threes.state != GameState.LOST) return;
+		if (Threes.state != GameState.PLAYING && Threes.state != GameState.LOST) return;
 		
 		// True only on the first frame after a move, because numMoves is synced from Threes right
 		// below.
@@ -105,7 +105,7 @@ public class EmotionCore : VoSingleton<EmotionCore> {
 		
 		// Idle timers only run while the player can act or the new card menu is open, so they
 		// don't drain during animations.
-		if (Threes.state == GameState.IDLE && (Threes.canMove || (newCardMenu != null && newCardMenu.activated))) {
+		if (Threes.state == GameState.PLAYING && (Threes.canMove || (newCardMenu != null && newCardMenu.activated))) {
 		
 			nextIdle -= Time.deltaTime;
 			

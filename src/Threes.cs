@@ -3,7 +3,6 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 using ArabicSupport;
-using AmazonLogic;
 
 public class Threes : VoSingleton<Threes> {
 	public static string gameName = "Threes";
@@ -330,7 +329,7 @@ public class Threes : VoSingleton<Threes> {
 			for (int j = 0; j < kMaxGridSize; j++) {
 				int raw = OneDeeMax(i,j);
 				if (InBounds(new Vector2(i,j))) {
-					grid[raw].sprite.localPosition = CoordsToWorld(i,j) + Vector3.forward * 50;
+					grid[raw].sprite.localPosition = (Vector3)CoordsToWorld(i,j) + Vector3.forward * 50;
 				} else {
 					grid[raw].sprite.localPosition = (Vector3)MagicNumbers.kVeryFarAway;
 				}
@@ -1740,7 +1739,7 @@ public class Threes : VoSingleton<Threes> {
 			return false;
 		}
 		
-		if (effect.move == MoveResult.NONE || effect.move == MoveResult.MERGE_SHIFT || effect.move == MoveResult.WRAP) {
+		if (effect.move == MoveResult.SHIFT || effect.move == MoveResult.MERGE_SHIFT || effect.move == MoveResult.WRAP) {
 			
 			// A wrapping tile is only placed in the deferred pass. In the first pass its slot is
 			// just cleared.
@@ -2002,7 +2001,7 @@ public class Threes : VoSingleton<Threes> {
 						for (int j = 0; j < lineLen-1; j ++) {
 							bool offBoard = !InBounds(curLineCoords[j] + moveDir);
 							int valFound = scratchGrid[OneDeeMax(curLineCoords[j])].value;
-							EffectSlot(result,curLineCoords[j],valFound,offBoard ? MoveResult.WRAP : MoveResult.NONE);
+							EffectSlot(result,curLineCoords[j],valFound,offBoard ? MoveResult.WRAP : MoveResult.SHIFT);
 							if (kVerbose) {
 								Debug.Log(p+": SHIFT: "+curLineCoords[j]+", "+offBoard);
 							}
@@ -2044,7 +2043,7 @@ public class Threes : VoSingleton<Threes> {
 						for (int j = 0; j < lineLen; j ++) {
 							bool offBoard = !InBounds(curLineCoords[j] + moveDir);
 							int valFound = scratchGrid[OneDeeMax(curLineCoords[j])].value;
-							EffectSlot(result,curLineCoords[j],valFound,offBoard ? MoveResult.WRAP : MoveResult.NONE);
+							EffectSlot(result,curLineCoords[j],valFound,offBoard ? MoveResult.WRAP : MoveResult.SHIFT);
 							if (kVerbose) {
 								Debug.Log(p+": SHIFT: "+curLineCoords[j]+", "+offBoard);
 							}
@@ -2066,7 +2065,7 @@ public class Threes : VoSingleton<Threes> {
 						for (int j = 0; j < lineLen-1; j ++) {
 							bool offBoard = !InBounds(curLineCoords[j] + moveDir);
 							int valFound = scratchGrid[OneDeeMax(curLineCoords[j])].value;
-							EffectSlot(result,curLineCoords[j],valFound,offBoard ? MoveResult.WRAP : MoveResult.NONE);
+							EffectSlot(result,curLineCoords[j],valFound,offBoard ? MoveResult.WRAP : MoveResult.SHIFT);
 							if (kVerbose) {
 								Debug.Log(p+": SHIFT: "+curLineCoords[j]+", "+offBoard);
 							}
@@ -2118,7 +2117,7 @@ public class Threes : VoSingleton<Threes> {
 						for (int j = 0; j < lineLen; j ++) {
 							bool offBoard = !InBounds(curLineCoords[j] + moveDir);
 							int valFound = scratchGrid[OneDeeMax(curLineCoords[j])].value;
-							EffectSlot(result,curLineCoords[j],valFound,offBoard ? MoveResult.WRAP : MoveResult.NONE);
+							EffectSlot(result,curLineCoords[j],valFound,offBoard ? MoveResult.WRAP : MoveResult.SHIFT);
 							if (kVerbose) {
 								Debug.Log(p+": SHIFT: "+curLineCoords[j]+", "+offBoard);
 							}
@@ -2865,6 +2864,19 @@ public class Threes : VoSingleton<Threes> {
 	
 	public static Vector2 TwoDeeCur(int i) {
 		return TwoDeeMax(i);
+	}
+	
+	/// <summary>
+	/// Finishes start-up once the game scenes are in: loads the stats and resumes a saved game.
+	/// </summary>
+	public void LoadPart() {
+		Stats.Load();
+		completedTutorial = VoRemember.Bool("CompletedTutorial");
+		if (InProgress()) {
+			// A saved lost game takes the bar away again as it loads.
+			AllowPause(true);
+			LoadGame();
+		}
 	}
 	
 	public FinalStamp stampPrefab;

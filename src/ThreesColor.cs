@@ -13,4 +13,8 @@ public enum ThreesColor
 	COLOR_HIGHCARD,
 	COLOR_GOLD,
 	COLOR_HIGHLIGHT,
+	TILE_1,
+	TILE_2,
+	TILE_8,
+	BLACK,
 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using AnimationOrTween;
 
 /// <summary>
 /// Clips its quad against the rectangle given by a TwoDeeSpriteBounds, rebuilding vertices, uvs and

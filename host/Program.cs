@@ -1,0 +1,5 @@
+// The start: replaced by the console host.
+class Program {
+	static void Main() {
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the Unity engine (UnityEngine.BoxCollider): shape data only, no physics.
+namespace UnityEngine {
+	public class BoxCollider : Collider {
+		public Vector3 center;
+		public Vector3 size = Vector3.one;
+	}
+}

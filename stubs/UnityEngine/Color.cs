@@ -1,0 +1,93 @@
+// Stand-in for the Unity engine (UnityEngine.Color, Color32): float and byte colours.
+using System.Globalization;
+
+namespace UnityEngine;
+
+public struct Color {
+	public float r;
+	public float g;
+	public float b;
+	public float a;
+
+	public Color(float r, float g, float b, float a) {
+		this.r = r;
+		this.g = g;
+		this.b = b;
+		this.a = a;
+	}
+
+	public Color(float r, float g, float b) : this(r, g, b, 1) {
+	}
+
+	public static Color white { get { return new Color(1, 1, 1, 1); } }
+	public static Color black { get { return new Color(0, 0, 0, 1); } }
+	public static Color clear { get { return new Color(0, 0, 0, 0); } }
+	public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1); } }
+	public static Color grey { get { return gray; } }
+	public static Color red { get { return new Color(1, 0, 0, 1); } }
+	public static Color green { get { return new Color(0, 1, 0, 1); } }
+	public static Color blue { get { return new Color(0, 0, 1, 1); } }
+	public static Color yellow { get { return new Color(1, 0.92156863f, 0.015686275f, 1); } }
+	public static Color magenta { get { return new Color(1, 0, 1, 1); } }
+	public static Color cyan { get { return new Color(0, 1, 1, 1); } }
+
+	public static Color Lerp(Color a, Color b, float t) {
+		t = Mathf.Clamp01(t);
+		return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
+	}
+
+	public static Color operator +(Color a, Color b) { return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a); }
+	public static Color operator -(Color a, Color b) { return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a); }
+	public static Color operator *(Color a, Color b) { return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a); }
+	public static Color operator *(Color a, float d) { return new Color(a.r * d, a.g * d, a.b * d, a.a * d); }
+	public static Color operator *(float d, Color a) { return a * d; }
+
+	// Unity compares colours as 4D vectors, within a tiny distance.
+	public static bool operator ==(Color lhs, Color rhs) {
+		Color d = lhs - rhs;
+		return d.r * d.r + d.g * d.g + d.b * d.b + d.a * d.a < 1e-10f;
+	}
+
+	public static bool operator !=(Color lhs, Color rhs) {
+		return !(lhs == rhs);
+	}
+
+	public static implicit operator Color32(Color c) {
+		return new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
+	}
+
+	static byte ToByte(float f) {
+		return (byte)Mathf.Round(Mathf.Clamp01(f) * 255);
+	}
+
+	public override bool Equals(object other) {
+		return other is Color c && r.Equals(c.r) && g.Equals(c.g) && b.Equals(c.b) && a.Equals(c.a);
+	}
+
+	public override int GetHashCode() {
+		return r.GetHashCode() ^ (g.GetHashCode() << 2) ^ (b.GetHashCode() >> 2) ^ (a.GetHashCode() >> 1);
+	}
+
+	public override string ToString() {
+		return "RGBA(" + r.ToString("F3", CultureInfo.InvariantCulture) + ", " + g.ToString("F3", CultureInfo.InvariantCulture) + ", "
+			+ b.ToString("F3", CultureInfo.InvariantCulture) + ", " + a.ToString("F3", CultureInfo.InvariantCulture) + ")";
+	}
+}
+
+public struct Color32 {
+	public byte r;
+	public byte g;
+	public byte b;
+	public byte a;
+
+	public Color32(byte r, byte g, byte b, byte a) {
+		this.r = r;
+		this.g = g;
+		this.b = b;
+		this.a = a;
+	}
+
+	public static implicit operator Color(Color32 c) {
+		return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
+	}
+}

@@ -1,0 +1,9 @@
+// Stand-in for the Unity engine (UnityEngine.DeviceType): the enum, with Unity's values.
+namespace UnityEngine {
+	public enum DeviceType {
+		Unknown,
+		Handheld,
+		Console,
+		Desktop
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the Unity engine (UnityEngine.GUIStyleState): plain data, renders nothing.
+namespace UnityEngine {
+	public sealed class GUIStyleState {
+		public Color textColor = Color.black;
+		public Texture2D background;
+	}
+}

@@ -1,0 +1,40 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts on a fresh prefs file and a reset engine, with the game's statics it touches
+/// cleared; the file goes when the test ends.
+/// </summary>
+public abstract class EngineTest : IDisposable {
+	readonly string prefsFile = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N") + ".txt");
+
+	protected EngineTest() {
+		EngineHost.prefsPath = prefsFile;
+		EngineHost.Reset();
+		VoRemember.onlyLocalSave = false;
+		Scoreboard.clearDate = default(DateTime);
+		Threes.curScore = null;
+		Threes.finishTime = default(DateTime);
+		Stats.numGames = 0;
+		Stats.maxScore = 0;
+		Stats.scores = new List<int>();
+		Stats.ranks = new List<int>();
+		Stats.rankFound = new bool[13];
+		Stats.alreadyLoaded = false;
+	}
+
+	// What a quit and a new start do to saved values: the prefs are written, then read again from the file.
+	protected static void Restart() {
+		VoRemember.Flush();
+		EngineHost.Reset();
+	}
+
+	public void Dispose() {
+		File.Delete(prefsFile);
+	}
+}
