@@ -250,6 +250,37 @@ public class Diagnostics : MonoBehaviour
 		}
     }
 
+    void OnGUI()
+    {
+        GUI.skin.label.fontSize = fontSize;
+        GUI.skin.button.fontSize = fontSize;
+
+        if (displayFPS)
+        {
+            OnGUIFPS();
+        }
+        if (displayDevice)
+        {
+            OnGUIDevice();
+        }
+        if (displayTextures)
+        {
+            OnGUITextures();
+        }
+        if (displayAudio)
+        {
+            OnGUIAudio();
+        }
+        if (displayMeshes)
+        {
+            OnGUIMeshes();
+        }
+        if (displayCheats)
+        {
+            OnGUICheats();
+        }
+    }
+
     void OnGUICheats()
     {
         // The game's own cheat UI is drawn by the callback inside the same layout area, below the
