@@ -65,7 +65,7 @@ public class TwoDeeSprite : TwoDeeSpriteInternal
 	{
 		// Only vertices 0 to 3 and uv 0 and 2 are read below, so the source data must still be the
 		// unclipped quad.
-		MeshData md = (savedData == null) ? base.GetMeshData(null) : GetSavedMeshData();
+		MeshData md = base.GetMeshData(null);
 		
 		// Set clipping area of sprite
 		if (updateBounds && hasBounds && bounds != null)
