@@ -27,6 +27,7 @@ namespace Host {
 			Tutorial tutorial = Host.Build.Make<Tutorial>("Tutorial", null);
 			tutorial.skipMenu = BuildSkipMenu();
 			Host.Build.Make<Loader>("Loader", null).menuScene = "x2Menus";
+			PiecesScene.Build(threes);
 		}
 
 		static Threes BuildThrees() {

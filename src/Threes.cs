@@ -904,6 +904,7 @@ public class Threes : VoSingleton<Threes> {
 		
 		bool added = GetLeaderboard().AddScore(curScore);
 		SetInProgress(false);
+		I.triangulous.Activate();
 		
 		if (added) {
 			Score[] sorted = GetLeaderboard().GetScores();
@@ -2872,6 +2873,7 @@ public class Threes : VoSingleton<Threes> {
 	public void LoadPart() {
 		Stats.Load();
 		completedTutorial = VoRemember.Bool("CompletedTutorial");
+		triangulous.Activate();
 		if (InProgress()) {
 			// A saved lost game takes the bar away again as it loads.
 			AllowPause(true);
@@ -2882,4 +2884,5 @@ public class Threes : VoSingleton<Threes> {
 	public FinalStamp stampPrefab;
 	public FinalStamp[] stamps;
 	public Ending ending;
+	public Triangulous triangulous;
 }
