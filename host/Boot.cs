@@ -16,6 +16,7 @@ namespace Host {
 			Scene(LayoutsScene.kName, LayoutsScene.Build);
 			Scene(SoundsScene.kName, SoundsScene.Build);
 			Scene(GameScene.kName, GameScene.Build);
+			Scene(MenusScene.kName, MenusScene.Build);
 			DebugScene.Register();
 			AdScenes.Register();
 			EngineHost.RegisterPrefab("Menus/NameMenu", Prefabs.NameMenu.gameObject);

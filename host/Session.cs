@@ -59,6 +59,9 @@ namespace Host {
 			case "back":
 				EngineHost.PressKey(KeyCode.Escape);
 				return null;
+			case "backspace":
+				EngineHost.PressKey(KeyCode.Backspace);
+				return null;
 			case "swipe":
 				Vector2 dir;
 				if (words.Length < 2 || !Direction(words[1], out dir)) {
@@ -95,7 +98,7 @@ namespace Host {
 				quit = true;
 				return null;
 			}
-			return "unknown command: " + command + " (left right up down, swipe DIR, tap X Y, press NAME, type TEXT, enter, back, wait SECONDS, quit)";
+			return "unknown command: " + command + " (left right up down, swipe DIR, tap X Y, press NAME, type TEXT, enter, backspace, back, wait SECONDS, quit)";
 		}
 
 		static bool Number(string text, out float value) {
@@ -282,6 +285,12 @@ namespace Host {
 					continue;
 				}
 				LetterSpacer label = go.GetComponent<LetterSpacer>();
+				// A TextMesh of its own (not one of a LetterSpacer's letters), e.g. a leaderboard row.
+				TextMesh mesh = go.GetComponent<TextMesh>();
+				if (label == null && mesh != null && (go.transform.parent == null || go.transform.parent.GetComponent<LetterSpacer>() == null)
+					&& !string.IsNullOrEmpty(mesh.text) && mesh.color.a > 0.01f && OnScreen(go.transform.position)) {
+					found.Add(new KeyValuePair<Vector3, string>(go.transform.position, mesh.text));
+				}
 				if (label == null || !label.enabled || string.IsNullOrEmpty(label.text) || label.text.Trim().Length == 0) {
 					continue;
 				}

@@ -63,7 +63,9 @@ public class RankGraph : MonoBehaviour {
 		int[] rankCount = new int[13];
 		int maxCount = 1;
 
-		int numGames = Stats.GetNumGames();
+		// After a scored game its board is still shown and already recorded: it is counted once, as
+		// the current game below.
+		int numGames = Stats.GetNumGames() - (Threes.state == GameState.MENU && curRank > 0 ? 1 : 0);
 		for(int i = 0; i < numGames; i++) {
 			int rankIndex = Stats.GetRank(i) - 1;
 			// Games stored with rank 0 or below are not counted.

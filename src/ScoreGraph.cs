@@ -70,7 +70,8 @@ public class ScoreGraph : MonoBehaviour {
 		Threes.I.RecountScore();
 		int curScore = Threes.score;
 
-		int numGames = Stats.GetNumGames() + 1;
+		// After a scored game its board is still shown and already recorded as the last game.
+		int numGames = Stats.GetNumGames() + (Threes.state == GameState.MENU && curScore > 0 ? 0 : 1);
 		// Only the latest 1000 games, counting the one in progress, get a dot.
 		int minGame = Mathf.Max(0, numGames - kMaxDisplayedGames);
 
