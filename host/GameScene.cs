@@ -18,15 +18,18 @@ namespace Host {
 		public static readonly string[] hints = { "Hints_Swipe", "Hints_OneTwo", "Hints_Match", "Hints_Next", "Hints_Big" };
 
 		public static void Build() {
-			// Threes wakes first: the menus below reach its ui and its animation data in their Awake.
-			Threes threes = BuildThrees();
+			// EmotionCore updates before Threes, which clears the cards turned over last frame once
+			// it has read them. Threes wakes next: the menus below reach its ui and its animation
+			// data in their Awake.
 			Host.Build.Make<EmotionCore>("EmotionCore", null).voiceVolume = 1f;
+			Threes threes = BuildThrees();
 			threes.ui.mainMenu = BuildMainMenu();
 			threes.ui.midMenu = BuildMidgameMenu();
 			threes.ui.newCardMenu = BuildNewCardMenu();
 			Tutorial tutorial = Host.Build.Make<Tutorial>("Tutorial", null);
 			tutorial.skipMenu = BuildSkipMenu();
 			Host.Build.Make<Loader>("Loader", null).menuScene = "x2Menus";
+			CardMenus.Build();
 			PiecesScene.Build(threes);
 		}
 

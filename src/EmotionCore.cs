@@ -50,9 +50,9 @@ public class EmotionCore : VoSingleton<EmotionCore> {
 		int newHighestRank	= 0;
 		int numTilesWithNewRank	= 0;
 		
-		// The count is only reliable when the top rank is met first; a lower tile earlier in the
-		// list can be counted before a higher one replaces it.
+		// A higher rank starts the count again, so lower tiles met first are not counted.
 		foreach (AnimTile animTile in Threes.newCards) {
+			if (animTile.rank > newHighestRank) numTilesWithNewRank = 0;
 			newHighestRank = Mathf.Max(newHighestRank, animTile.rank);
 			
 			if (animTile.rank == newHighestRank)
@@ -225,12 +225,12 @@ public class EmotionCore : VoSingleton<EmotionCore> {
 					
 					if (!currentTile.IsPlaying()) {
 					
-						if (currentTile.GetAnimation() == "ani_rank" + currentTile.rank + "_nextH") {
+						if (currentTile.GetAnimation() == "ani_rank" + currentTile.rank + "_nextH" && currentTile.GetP() > 0) {
 							// Speed -2 plays the glance backwards to return the face to neutral
 							// before it smiles again.
 							currentTile.PlayAnimation("nextH", -2, currentTile.flipped);
 							idle = false;
-						} else if (currentTile.GetAnimation() == "ani_rank" + currentTile.rank + "_nextV") {
+						} else if (currentTile.GetAnimation() == "ani_rank" + currentTile.rank + "_nextV" && currentTile.GetP() > 0) {
 							currentTile.PlayAnimation("nextV", -2, currentTile.flipped);
 							idle = false;
 						} else {

@@ -221,11 +221,13 @@ public class Tile : MonoBehaviour {
 		offsetT = 0f;
 		offsetTime = kMoveTime;
 		
-		// ApplyShift has already stored the merged value. A card made past 6144 stays dark and
-		// flips as the ending piece, which starts the ending.
-		if (move == MoveResult.MERGE_SHIFT && Ending.isReady && Threes.GetRank(dest.value) > Threes.kMaxSupportedTiles) {
-			PreviewEnding(1f, dest.sprite.position);
-			endingPiece = true;
+		// ApplyShift has already stored the merged value, which the card turns over to show. A
+		// card made past 6144 stays dark and flips as the ending piece, which starts the ending.
+		if (move == MoveResult.MERGE_SHIFT) {
+			if (Ending.isReady && Threes.GetRank(dest.value) > Threes.kMaxSupportedTiles) {
+				PreviewEnding(1f, dest.sprite.position);
+				endingPiece = true;
+			}
 			Flip(dest.value);
 		}
 	}

@@ -131,7 +131,7 @@ public class TwoDeeAnimation: MonoBehaviour {
 		}
 		// Unlike Play, onFrame here holds the absolute texture index, not an offset from
 		// startFrame.
-		onFrame = startFrame + (int)(numFrames * p);
+		onFrame = startFrame + Mathf.Min((int)(numFrames * p), Mathf.Max(numFrames - 1, 0));
 		sprite.SetTexture(onFrame);
 		m_isPlaying = false;
 	}
