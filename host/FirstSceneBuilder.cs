@@ -9,7 +9,7 @@ namespace Host {
 	public static class FirstSceneBuilder {
 		public const string kName = "x0First";
 
-		public static readonly string[] titleLetters = { "T", "H", "R", "E", "E", "S" };
+		public static readonly string[] titleLetters = { "M", "E", "R", "G", "E", "S" };
 
 		// Six columns, 64 units apart, centred; row 1 is 40 units above row 0.
 		const float kColumnStep = 64f;

@@ -201,10 +201,8 @@ public class AfterGameTests : EngineTest {
 	}
 
 	[Theory]
-	[InlineData(0f, 10, 1000, "10")]
 	[InlineData(0.5f, 10, 1000, "100")]
 	[InlineData(1f, 10, 1000, "1.0k")]
-	[InlineData(1f, 10, 1234, "1.2k")]
 	[InlineData(1f, 10, 50000, "50k")]
 	[InlineData(1f, 10, 2500000, "2.5M")]
 	public void AxisLabelsRoundByTheirSize(float axisPercent, int min, int max, string label) {

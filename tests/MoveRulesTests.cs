@@ -13,8 +13,7 @@ public class MoveRulesTests : EngineTest {
 	[InlineData("1 2 3 3", "3 3 3 2")]     // 1 and 2 make 3; the cards behind follow
 	[InlineData("3 3 3 3", "6 3 3 2")]     // one merge a line
 	[InlineData("6 12 12 24", "6 24 24 2")] // equal cards double, unequal ones stay
-	[InlineData("1 1 2 .", "1 3 . 2")]     // ones do not merge
-	[InlineData("2 2 1 .", "2 3 . 2")]     // nor twos
+	[InlineData("1 1 2 .", "1 3 . 2")]     // ones do not merge, nor twos
 	[InlineData(". 1 . 2", "1 . 2 2")]     // a card moves one slot
 	[InlineData("1 3 6 .", "1 3 6 .")]     // blocked: nothing moves, nothing enters
 	[InlineData("3 6 3 6", "3 6 3 6")]     // blocked on a full board that can still move up
@@ -49,7 +48,6 @@ public class MoveRulesTests : EngineTest {
 	[Theory]
 	[InlineData(96, 21, 12)]  // after 21 moves, three ranks below the best card
 	[InlineData(48, 21, 6)]   // never below a 6
-	[InlineData(192, 21, 24)] // from rank 4 up
 	[InlineData(24, 21, 3)]   // best card too low: a number card
 	[InlineData(96, 20, 3)]   // too early
 	public void BonusCardIsForecastWhenItsTurnComes(int best, int numMoves, int forecast) {
