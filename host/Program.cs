@@ -11,8 +11,6 @@ namespace Host {
 		// Where the saved data lives unless GAME_PREFS names a file.
 		public const string kPrefsVariable = "GAME_PREFS";
 		public const string kDataFolder = "CardGameHost";
-		// A number here makes the cards come the same way every run.
-		public const string kSeedVariable = "GAME_SEED";
 
 		public static int Main(string[] args) {
 			bool debug = false;
@@ -30,10 +28,6 @@ namespace Host {
 
 			EngineHost.isDebugBuild = debug;
 			EngineHost.prefsPath = PrefsPath();
-			int seed;
-			if (int.TryParse(Environment.GetEnvironmentVariable(kSeedVariable), out seed)) {
-				UnityEngine.Random.InitState(seed);
-			}
 			if (scene == null) {
 				Boot.StartGame(debug);
 			} else {
