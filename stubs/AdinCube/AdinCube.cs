@@ -67,7 +67,7 @@ public static class AdinCube {
 
 	public static class Banner {
 		public enum Size { DYNAMIC }
-		public enum Position { BOTTOM, TOP }
+		public enum Position { BOTTOM }
 
 		static bool shown;
 

@@ -3,10 +3,6 @@ using System;
 using UnityEngine;
 
 public static class AndroidHelper {
-	public static string GetInternalDataPath() {
-		return Application.persistentDataPath;
-	}
-
 	// The bucket nearest Screen.dpi; an unknown dpi (0) counts as 160, Android's default.
 	public static AndroidScreenDpi GetScreenDPI() {
 		float dpi = Screen.dpi > 0 ? Screen.dpi : 160;

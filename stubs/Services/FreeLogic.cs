@@ -1,14 +1,12 @@
-// Stand-in for the free-edition billing rules (FreeLogic): unpaid, so the game is free; plays are counted.
+// Stand-in for the free-edition billing rules (FreeLogic): unpaid, so the game is free.
 using UnityEngine;
 
 public static class FreeLogic {
-	// Nothing in the program buys the paid edition; only a test sets this.
-	public static bool paid = false;
-	public static int plays = 0;
 	public static bool returnToMainMenu = false;
+	public static int plays;
 
 	public static bool IsFree() {
-		return !paid;
+		return true;
 	}
 
 	public static bool IsOnline() {

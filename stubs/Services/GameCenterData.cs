@@ -12,7 +12,6 @@ public class GameCenterData : MonoBehaviour {
 	// One friend's progress on a leaderboard (the members ChallengeItem reads from the game's ChallengeData).
 	public class ChallengeEntry {
 		public int progress;
-		public uint hash;
 		public string playerId = string.Empty;
 	}
 
@@ -21,17 +20,6 @@ public class GameCenterData : MonoBehaviour {
 	public static PlayerInfo playerData = new PlayerInfo();
 	public static Dictionary<string, PlayerInfo> friendData = new Dictionary<string, PlayerInfo>();
 	public static Dictionary<string, List<ChallengeEntry>> challengeData = new Dictionary<string, List<ChallengeEntry>>();
-
-	static GameCenterData instance;
-
-	// Same object as the game's VoSingleton<GameCenterData>.I: the scene instance, else a new one.
-	public static GameCenterData I {
-		get {
-			if (instance == null) instance = FindObjectOfType<GameCenterData>();
-			if (instance == null) instance = new GameObject("GameCenterData").AddComponent<GameCenterData>();
-			return instance;
-		}
-	}
 
 	public void Initialize() {
 		Debug.Log("GameCenterData: Initialize (no service, signed out)");

@@ -1,23 +1,18 @@
 // Stand-in for the Unity engine (Application, Time, Debug, Screen and their enums): plain values, simulated time.
 using System;
-using System.IO;
 
 namespace UnityEngine;
 
-public enum RuntimePlatform {
-	OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16
-}
-
 public enum NetworkReachability {
-	NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork
+	NotReachable, ReachableViaLocalAreaNetwork = 2
 }
 
 public enum ThreadPriority {
-	Low = 0, BelowNormal = 1, Normal = 2, High = 4
+	BelowNormal = 1, High = 4
 }
 
 public enum ScreenOrientation {
-	Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, Landscape = 3, LandscapeRight = 4, AutoRotation = 5
+	Portrait = 1, LandscapeLeft = 3
 }
 
 public static class Application {
@@ -29,28 +24,12 @@ public static class Application {
 		get { return false; }
 	}
 
-	public static RuntimePlatform platform {
-		get { return RuntimePlatform.LinuxPlayer; }
-	}
-
-	public static string version {
-		get { return "1.0"; }
-	}
-
-	public static string persistentDataPath {
-		get { return Path.GetTempPath(); }
-	}
-
 	public static NetworkReachability internetReachability {
 		get { return NetworkReachability.ReachableViaLocalAreaNetwork; }
 	}
 
 	public static int targetFrameRate { get; set; } = -1;
 	public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.BelowNormal;
-
-	public static void LoadLevel(string name) {
-		SceneManagement.SceneManager.LoadScene(name);
-	}
 
 	public static void LoadLevelAdditive(string name) {
 		Action build = EngineHost.SceneBuilder(name);
@@ -67,22 +46,13 @@ public static class Application {
 
 	public static void OpenURL(string url) {
 		Console.WriteLine("OpenURL: " + url);
-	}
-
-	public static void Quit() {
-		EngineHost.Quit();
-	}
-}
+	}}
 
 public static class Time {
 	internal static double s_time, s_unscaledTime;
 
 	public static float time {
 		get { return (float)s_time; }
-	}
-
-	public static float unscaledTime {
-		get { return (float)s_unscaledTime; }
 	}
 
 	public static float realtimeSinceStartup {
@@ -118,18 +88,6 @@ public static class Debug {
 	}
 
 	public static void Log(object message) {
-		Console.WriteLine(message);
-	}
-
-	public static void Log(object message, Object context) {
-		Console.WriteLine(message);
-	}
-
-	public static void LogWarning(object message) {
-		Console.WriteLine(message);
-	}
-
-	public static void LogWarning(object message, Object context) {
 		Console.WriteLine(message);
 	}
 

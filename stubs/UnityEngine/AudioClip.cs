@@ -61,16 +61,6 @@ namespace UnityEngine {
 			return new AudioClip { name = name, samples = frames, channels = channels, frequency = rate, data = data };
 		}
 
-		// Fills data with interleaved samples from frame offsetSamples on, wrapping at the end like Unity.
-		public bool GetData(float[] data, int offsetSamples) {
-			int ch = Math.Max(channels, 1);
-			for (int i = 0; i < data.Length; i++) {
-				int frame = samples > 0 ? (offsetSamples + i / ch) % samples : 0;
-				data[i] = Sample(frame, i % ch);
-			}
-			return true;
-		}
-
 		internal float Sample(int frame, int channel) {
 			if (data == null || frame < 0 || frame >= samples || channel < 0 || channel >= channels) {
 				return 0f;

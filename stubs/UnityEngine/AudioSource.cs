@@ -7,9 +7,7 @@ namespace UnityEngine {
 		static readonly List<AudioSource> playingSources = new List<AudioSource>();
 
 		public AudioClip clip;
-		public float pitch = 1f;
 		public bool loop;
-		public bool mute;
 		public bool playOnAwake = true;
 		[SerializeField] float m_volume = 1f;
 		float position;
@@ -26,14 +24,9 @@ namespace UnityEngine {
 
 		public int timeSamples {
 			get { return clip == null ? 0 : (int)(position * clip.frequency); }
-			set { time = clip == null ? 0f : (float)value / clip.frequency; }
 		}
 
 		public bool isPlaying { get { return playingSources.Contains(this); } }
-
-		// The last clip given to PlayOneShot and its volume scale (one-shots leave isPlaying alone).
-		public AudioClip lastOneShot { get; private set; }
-		public float lastOneShotVolume { get; private set; }
 
 		// Starts from the current time; a source already playing starts over.
 		public void Play() {
@@ -48,22 +41,12 @@ namespace UnityEngine {
 			}
 		}
 
-		public void Pause() {
-			playingSources.Remove(this);
-		}
-
 		public void Stop() {
-			Pause();
+			playingSources.Remove(this);
 			position = 0f;
 		}
 
-		public void PlayOneShot(AudioClip clip) {
-			PlayOneShot(clip, 1f);
-		}
-
 		public void PlayOneShot(AudioClip clip, float volumeScale) {
-			lastOneShot = clip;
-			lastOneShotVolume = volumeScale;
 		}
 
 		// The clip's samples from the current time on, times the volume; silence when not playing.
@@ -72,7 +55,7 @@ namespace UnityEngine {
 			bool playing = isPlaying;
 			for (int i = 0; i < samples.Length; i++) {
 				float value = 0f;
-				if (playing && !mute && clip != null && clip.samples > 0) {
+				if (playing && clip != null && clip.samples > 0) {
 					int frame = start + i;
 					if (loop) {
 						frame %= clip.samples;
@@ -91,7 +74,7 @@ namespace UnityEngine {
 					continue;
 				}
 				float length = source.clip.length;
-				source.position += dt * source.pitch;
+				source.position += dt;
 				if (source.position >= length) {
 					if (source.loop && length > 0f) {
 						source.position %= length;

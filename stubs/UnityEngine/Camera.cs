@@ -4,16 +4,11 @@ using System.Collections.Generic;
 namespace UnityEngine;
 
 public class Camera : Behaviour {
-	float m_aspect = -1;
-
 	public bool orthographic = true;
 	public float orthographicSize = 5;
-	public float depth;
-	public Color backgroundColor = Color.black;
 
 	public float aspect {
-		get { return m_aspect > 0 ? m_aspect : (float)Screen.width / Screen.height; }
-		set { m_aspect = value; }
+		get { return (float)Screen.width / Screen.height; }
 	}
 
 	// The first enabled camera on an active GameObject tagged MainCamera.

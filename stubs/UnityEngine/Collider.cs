@@ -1,8 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.Collider): shape data only, no physics.
 namespace UnityEngine {
 	public class Collider : Component {
-		public bool enabled = true;
-
 		// World-space box around a BoxCollider's box; a point at the transform for other colliders.
 		public Bounds bounds {
 			get {

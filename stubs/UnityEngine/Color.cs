@@ -23,24 +23,17 @@ public struct Color {
 	public static Color black { get { return new Color(0, 0, 0, 1); } }
 	public static Color clear { get { return new Color(0, 0, 0, 0); } }
 	public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1); } }
-	public static Color grey { get { return gray; } }
 	public static Color red { get { return new Color(1, 0, 0, 1); } }
 	public static Color green { get { return new Color(0, 1, 0, 1); } }
-	public static Color blue { get { return new Color(0, 0, 1, 1); } }
 	public static Color yellow { get { return new Color(1, 0.92156863f, 0.015686275f, 1); } }
 	public static Color magenta { get { return new Color(1, 0, 1, 1); } }
-	public static Color cyan { get { return new Color(0, 1, 1, 1); } }
 
 	public static Color Lerp(Color a, Color b, float t) {
 		t = Mathf.Clamp01(t);
 		return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
 	}
 
-	public static Color operator +(Color a, Color b) { return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a); }
 	public static Color operator -(Color a, Color b) { return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a); }
-	public static Color operator *(Color a, Color b) { return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a); }
-	public static Color operator *(Color a, float d) { return new Color(a.r * d, a.g * d, a.b * d, a.a * d); }
-	public static Color operator *(float d, Color a) { return a * d; }
 
 	// Unity compares colours as 4D vectors, within a tiny distance.
 	public static bool operator ==(Color lhs, Color rhs) {
@@ -85,9 +78,5 @@ public struct Color32 {
 		this.g = g;
 		this.b = b;
 		this.a = a;
-	}
-
-	public static implicit operator Color(Color32 c) {
-		return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
 	}
 }

@@ -11,25 +11,12 @@ public class Component : Object {
 		get { return gameObject.transform; }
 	}
 
-	public string tag {
-		get { return gameObject.tag; }
-		set { gameObject.tag = value; }
-	}
-
-	public bool CompareTag(string tag) {
-		return gameObject.tag == tag;
-	}
-
 	public T GetComponent<T>() {
 		return gameObject.GetComponent<T>();
 	}
 
 	public Component GetComponent(System.Type type) {
 		return gameObject.GetComponent(type);
-	}
-
-	public T[] GetComponents<T>() {
-		return gameObject.GetComponents<T>();
 	}
 
 	public T GetComponentInChildren<T>(bool includeInactive = false) {
@@ -51,12 +38,7 @@ public class Behaviour : Component {
 			m_enabled = value;
 			if (this is MonoBehaviour b) Engine.Sync(b);
 		}
-	}
-
-	public bool isActiveAndEnabled {
-		get { return m_enabled && gameObject.activeInHierarchy; }
-	}
-}
+	}}
 
 public class MonoBehaviour : Behaviour {
 	internal bool awoken;
@@ -84,17 +66,4 @@ public class MonoBehaviour : Behaviour {
 
 	public void StopCoroutine(string methodName) {
 		Engine.StopCoroutines(this, c => c.methodName == methodName);
-	}
-
-	public void StopCoroutine(IEnumerator routine) {
-		Engine.StopCoroutines(this, c => c.routine == routine);
-	}
-
-	public void StopCoroutine(Coroutine routine) {
-		Engine.StopCoroutines(this, c => c == routine);
-	}
-
-	public void StopAllCoroutines() {
-		Engine.StopCoroutines(this, null);
-	}
-}
+	}}

@@ -1,9 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.DeviceType): the enum, with Unity's values.
 namespace UnityEngine {
 	public enum DeviceType {
-		Unknown,
-		Handheld,
-		Console,
-		Desktop
+		Desktop = 3
 	}
 }

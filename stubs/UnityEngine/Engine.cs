@@ -193,7 +193,7 @@ internal static class Engine {
 			Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 			return null;
 		}
-		var c = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+		var c = new Coroutine { owner = owner, methodName = methodName };
 		c.stack.Push(routine);
 		coroutines.Add(c);
 		Step(c);
@@ -322,7 +322,6 @@ public sealed class WaitForFixedUpdate : YieldInstruction {
 
 public sealed class Coroutine : YieldInstruction {
 	internal MonoBehaviour owner;
-	internal IEnumerator routine;
 	internal string methodName;
 	internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 	internal object wait;

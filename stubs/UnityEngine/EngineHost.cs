@@ -17,7 +17,7 @@ public static class EngineHost {
 		}
 	}
 
-	public static string resourcesRoot { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
+	public static string resourcesRoot { get; } = Path.Combine(AppContext.BaseDirectory, "Resources");
 	public static bool isDebugBuild { get; set; }
 
 	// Everything goes without messages; scene builders and settings stay.
@@ -67,12 +67,6 @@ public static class EngineHost {
 		var go = new GameObject(name) { assetFlag = true };
 		foreach (System.Type t in components) go.AddComponent(t);
 		return go;
-	}
-
-	// A prefab asset: outside every scene, no messages from now on; only Instantiate uses it.
-	public static void MarkAsset(GameObject go) {
-		go.assetFlag = true;
-		Engine.SyncTree(go);
 	}
 
 	public static IEnumerable<GameObject> SceneObjects() {

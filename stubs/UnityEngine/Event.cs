@@ -8,9 +8,5 @@ namespace UnityEngine {
 		public char character;
 
 		public bool isKey { get { return type == EventType.KeyDown || type == EventType.KeyUp; } }
-
-		public void Use() {
-			type = EventType.Used;
-		}
 	}
 }

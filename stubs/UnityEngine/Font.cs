@@ -3,10 +3,6 @@ namespace UnityEngine {
 	public sealed class Font : Object {
 		public Material material = new Material("Font Material");
 
-		public Font() {
-			name = "";
-		}
-
 		public Font(string name) {
 			this.name = name;
 		}

@@ -12,14 +12,10 @@ namespace UnityEngine {
 				}
 				return s_skin;
 			}
-			set { s_skin = value; }
 		}
 
-		public static Color color { get; set; } = Color.white;
 		public static Color contentColor { get; set; } = Color.white;
-		public static Color backgroundColor { get; set; } = Color.white;
 		public static bool enabled { get; set; } = true;
-		public static int depth { get; set; }
 
 		// A click from the host in GUI pixels (origin top-left); the first enabled button under it takes it.
 		internal static Vector2? pendingClick;
@@ -31,7 +27,7 @@ namespace UnityEngine {
 		internal static void BeginFrame() {
 			drawnLabels.Clear();
 			drawnButtons.Clear();
-			color = contentColor = backgroundColor = Color.white;
+			contentColor = Color.white;
 			enabled = true;
 			GUILayout.Reset();
 		}
@@ -53,16 +49,6 @@ namespace UnityEngine {
 
 		public static void Label(Rect position, string text, GUIStyle style) {
 			if (repainting) {
-				drawnLabels.Add(text);
-			}
-		}
-
-		public static void Box(Rect position, string text) {
-			Box(position, text, skin.box);
-		}
-
-		public static void Box(Rect position, string text, GUIStyle style) {
-			if (repainting && !string.IsNullOrEmpty(text)) {
 				drawnLabels.Add(text);
 			}
 		}

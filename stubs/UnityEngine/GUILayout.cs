@@ -33,20 +33,10 @@ namespace UnityEngine {
 			}
 		}
 
-		static Rect NextRow(GUILayoutOption[] options) {
+		static Rect NextRow() {
 			Area area = current;
-			float width = area.rect.width;
-			float height = rowHeight;
-			foreach (GUILayoutOption option in options) {
-				if (option.isHeight) {
-					height = option.value;
-				}
-				else {
-					width = option.value;
-				}
-			}
-			Rect row = new Rect(area.rect.x, area.rect.y + area.cursor, width, height);
-			area.cursor += height;
+			Rect row = new Rect(area.rect.x, area.rect.y + area.cursor, area.rect.width, rowHeight);
+			area.cursor += rowHeight;
 			return row;
 		}
 
@@ -68,37 +58,12 @@ namespace UnityEngine {
 		public static void EndScrollView() {
 		}
 
-		// Groups do not change the layout: their controls still take a row each.
-		public static void BeginHorizontal(params GUILayoutOption[] options) {
+		public static void Label(string text) {
+			GUI.Label(NextRow(), text);
 		}
 
-		public static void EndHorizontal() {
-		}
-
-		public static void BeginVertical(params GUILayoutOption[] options) {
-		}
-
-		public static void EndVertical() {
-		}
-
-		public static void Space(float pixels) {
-			current.cursor += pixels;
-		}
-
-		public static void Label(string text, params GUILayoutOption[] options) {
-			GUI.Label(NextRow(options), text);
-		}
-
-		public static bool Button(string text, params GUILayoutOption[] options) {
-			return GUI.Button(NextRow(options), text);
-		}
-
-		public static GUILayoutOption Width(float width) {
-			return new GUILayoutOption(false, width);
-		}
-
-		public static GUILayoutOption Height(float height) {
-			return new GUILayoutOption(true, height);
+		public static bool Button(string text) {
+			return GUI.Button(NextRow(), text);
 		}
 	}
 }

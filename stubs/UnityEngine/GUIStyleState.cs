@@ -2,6 +2,5 @@
 namespace UnityEngine {
 	public sealed class GUIStyleState {
 		public Color textColor = Color.black;
-		public Texture2D background;
 	}
 }

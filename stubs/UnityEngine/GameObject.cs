@@ -7,7 +7,6 @@ public sealed class GameObject : Object {
 	internal readonly List<Component> components = new List<Component>();
 	internal bool m_activeSelf = true;
 	internal bool assetFlag;
-	internal bool dontDestroyOnLoad;
 
 	public Transform transform { get; }
 	public string tag { get; set; } = "Untagged";
@@ -25,10 +24,6 @@ public sealed class GameObject : Object {
 
 	public GameObject(string name, params System.Type[] components) : this(name) {
 		foreach (System.Type t in components) AddComponent(t);
-	}
-
-	public GameObject gameObject {
-		get { return this; }
 	}
 
 	public bool activeSelf {
@@ -57,18 +52,13 @@ public sealed class GameObject : Object {
 		Engine.SyncTree(this);
 	}
 
-	public bool CompareTag(string tag) {
-		return this.tag == tag;
-	}
-
 	public T AddComponent<T>() where T : Component {
 		return (T)AddComponent(typeof(T));
 	}
 
 	public Component AddComponent(System.Type componentType) {
 		foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true)) {
-			foreach (System.Type required in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-				if (required != null && GetComponent(required) == null) AddComponent(required);
+			if (r.m_Type0 != null && GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
 		}
 		Component c = Engine.CreateComponent(this, componentType);
 		if (c is MonoBehaviour b) Engine.Sync(b);
@@ -85,20 +75,6 @@ public sealed class GameObject : Object {
 		foreach (Component c in components)
 			if (type.IsInstanceOfType(c)) return c;
 		return null;
-	}
-
-	public T[] GetComponents<T>() {
-		var found = new List<T>();
-		foreach (Component c in components)
-			if (c is T t) found.Add(t);
-		return found.ToArray();
-	}
-
-	public Component[] GetComponents(System.Type type) {
-		var found = new List<Component>();
-		foreach (Component c in components)
-			if (type.IsInstanceOfType(c)) found.Add(c);
-		return found.ToArray();
 	}
 
 	public T GetComponentInChildren<T>(bool includeInactive = false) {

@@ -8,8 +8,5 @@ namespace UnityEngine {
 
 		public static void DrawWireCube(Vector3 center, Vector3 size) {
 		}
-
-		public static void DrawCube(Vector3 center, Vector3 size) {
-		}
 	}
 }

@@ -2,7 +2,6 @@
 namespace UnityEngine {
 	public class Material : Object {
 		public Texture mainTexture;
-		public Color color = Color.white;
 		// The renderer that made this copy through its material getter.
 		internal Renderer owner;
 
@@ -13,7 +12,6 @@ namespace UnityEngine {
 		public Material(Material source) {
 			name = source.name;
 			mainTexture = source.mainTexture;
-			color = source.color;
 		}
 	}
 }

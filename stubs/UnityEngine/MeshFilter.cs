@@ -7,20 +7,5 @@ namespace UnityEngine {
 			get { return m_mesh; }
 			set { m_mesh = value; }
 		}
-
-		// Like Unity, reading it gives this filter its own copy of the shared mesh, made once.
-		public Mesh mesh {
-			get {
-				if (m_mesh == null) {
-					m_mesh = new Mesh();
-				}
-				else if (m_mesh.owner != this) {
-					m_mesh = m_mesh.Clone(m_mesh.name + " Instance");
-				}
-				m_mesh.owner = this;
-				return m_mesh;
-			}
-			set { m_mesh = value; }
-		}
 	}
 }

@@ -180,17 +180,8 @@ public class Object {
 		else obj.destroyed = true;
 	}
 
-	public static void DontDestroyOnLoad(Object target) {
-		GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-		if ((object)go != null) go.transform.root.gameObject.dontDestroyOnLoad = true;
-	}
-
 	public static T FindObjectOfType<T>() where T : Object {
 		return (T)FindObjectOfType(typeof(T));
-	}
-
-	public static T[] FindObjectsOfType<T>() where T : Object {
-		return (T[])FindObjectsOfType(typeof(T));
 	}
 
 	public static Object FindObjectOfType(System.Type type) {

@@ -1,9 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine.ParticleSystem): a clock for emission and particle lifetime, no particles.
 namespace UnityEngine {
 	public sealed class ParticleSystem : Component {
-		// Emission runs for duration seconds (forever when looping); each particle lives startLifetime seconds.
-		// Not looping by default: NewCardMenu waits on IsAlive for an fx it never stops.
-		public bool loop;
+		// Emission runs for duration seconds; each particle lives startLifetime seconds.
 		public float duration = 5f;
 		public float startLifetime = 5f;
 
@@ -14,7 +12,7 @@ namespace UnityEngine {
 		float particlesUntil = -1f;
 
 		float elapsed { get { return paused ? pausedAt : Time.time - startTime; } }
-		bool running { get { return (playing || paused) && (loop || elapsed < duration + startLifetime); } }
+		bool running { get { return (playing || paused) && elapsed < duration + startLifetime; } }
 
 		public bool isPlaying { get { return playing && !paused && running; } }
 
@@ -29,18 +27,11 @@ namespace UnityEngine {
 			playing = true;
 		}
 
-		public void Pause() {
-			if (playing && !paused) {
-				pausedAt = elapsed;
-				paused = true;
-			}
-		}
-
 		// Emission stops; the particles already out live on until their lifetime ends.
 		public void Stop() {
 			if (running) {
 				float e = elapsed;
-				float emittedUntil = loop ? e : Mathf.Min(e, duration);
+				float emittedUntil = Mathf.Min(e, duration);
 				particlesUntil = Time.time + emittedUntil + startLifetime - e;
 			}
 			playing = false;

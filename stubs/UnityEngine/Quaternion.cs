@@ -24,15 +24,6 @@ public struct Quaternion {
 		return new Quaternion(n.x * s, n.y * s, n.z * s, Mathf.Cos(half));
 	}
 
-	// Unity turns around z, then x, then y.
-	public static Quaternion Euler(float x, float y, float z) {
-		return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
-	}
-
-	public static Quaternion Euler(Vector3 euler) {
-		return Euler(euler.x, euler.y, euler.z);
-	}
-
 	public Vector3 eulerAngles {
 		get {
 			float sinX = 2 * (w * x - y * z);
@@ -49,7 +40,6 @@ public struct Quaternion {
 			}
 			return new Vector3(Mathf.Repeat(ex * Mathf.Rad2Deg, 360), Mathf.Repeat(ey * Mathf.Rad2Deg, 360), Mathf.Repeat(ez * Mathf.Rad2Deg, 360));
 		}
-		set { this = Euler(value); }
 	}
 
 	public static Quaternion Inverse(Quaternion q) {

@@ -16,32 +16,18 @@ public struct Rect {
 
 	public float xMin {
 		get { return x; }
-		set { width += x - value; x = value; }
 	}
 
 	public float yMin {
 		get { return y; }
-		set { height += y - value; y = value; }
 	}
 
 	public float xMax {
 		get { return x + width; }
-		set { width = value - x; }
 	}
 
 	public float yMax {
 		get { return y + height; }
-		set { height = value - y; }
-	}
-
-	public Vector2 position {
-		get { return new Vector2(x, y); }
-		set { x = value.x; y = value.y; }
-	}
-
-	public Vector2 size {
-		get { return new Vector2(width, height); }
-		set { width = value.x; height = value.y; }
 	}
 
 	public Vector2 center {
@@ -85,7 +71,6 @@ public struct Bounds {
 
 	public Vector3 size {
 		get { return extents * 2; }
-		set { extents = value * 0.5f; }
 	}
 
 	public Vector3 min {
@@ -94,21 +79,5 @@ public struct Bounds {
 
 	public Vector3 max {
 		get { return center + extents; }
-	}
-
-	public void SetMinMax(Vector3 min, Vector3 max) {
-		extents = (max - min) * 0.5f;
-		center = min + extents;
-	}
-
-	public void Encapsulate(Vector3 point) {
-		Vector3 lo = min, hi = max;
-		SetMinMax(new Vector3(Mathf.Min(lo.x, point.x), Mathf.Min(lo.y, point.y), Mathf.Min(lo.z, point.z)),
-			new Vector3(Mathf.Max(hi.x, point.x), Mathf.Max(hi.y, point.y), Mathf.Max(hi.z, point.z)));
-	}
-
-	public void Encapsulate(Bounds bounds) {
-		Encapsulate(bounds.min);
-		Encapsulate(bounds.max);
 	}
 }

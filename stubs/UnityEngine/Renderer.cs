@@ -6,7 +6,6 @@ namespace UnityEngine {
 		public bool enabled = true;
 		public bool receiveShadows = true;
 		public ShadowCastingMode shadowCastingMode = ShadowCastingMode.On;
-		public int sortingOrder;
 		[SerializeField] Material m_material;
 
 		public Material sharedMaterial {

@@ -7,7 +7,7 @@ namespace UnityEngine;
 public static class Resources {
 	internal static readonly Dictionary<string, Object> prefabs = new Dictionary<string, Object>(System.StringComparer.OrdinalIgnoreCase);
 	internal static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>(System.StringComparer.OrdinalIgnoreCase);
-	static readonly string[] extensions = { ".bytes", ".txt", ".json", ".xml", ".csv", ".wav", ".mat", ".png", ".jpg" };
+	static readonly string[] extensions = { ".bytes", ".txt", ".wav", ".mat", ".png" };
 
 	public static Object Load(string path) {
 		return Load(path, typeof(Object));
@@ -43,7 +43,6 @@ public static class Resources {
 			case ".mat":
 				return new Material(name);
 			case ".png":
-			case ".jpg":
 				var texture = new Texture2D(2, 2);
 				texture.LoadImage(bytes);
 				texture.name = name;
@@ -55,10 +54,6 @@ public static class Resources {
 
 	public static Object[] FindObjectsOfTypeAll(System.Type type) {
 		return Engine.ToArray(Engine.LiveObjects(type), type);
-	}
-
-	public static T[] FindObjectsOfTypeAll<T>() where T : Object {
-		return (T[])FindObjectsOfTypeAll(typeof(T));
 	}
 
 	// The asset is read again from its file at the next Load.

@@ -2,12 +2,12 @@
 namespace UnityEngine.SceneManagement;
 
 public static class SceneManager {
-	// Destroys the scene's objects (not assets, not DontDestroyOnLoad ones), then builds the named scene.
+	// Destroys the scene's objects (not assets), then builds the named scene.
 	public static void LoadScene(string sceneName) {
 		System.Action build = EngineHost.SceneBuilder(sceneName);
 		if (build == null) return;
 		foreach (GameObject go in Engine.gameObjects.ToArray()) {
-			if (!go.destroyed && (object)go.transform.parent == null && !go.isAsset && !go.dontDestroyOnLoad) Object.DestroyImmediate(go);
+			if (!go.destroyed && (object)go.transform.parent == null && !go.isAsset) Object.DestroyImmediate(go);
 		}
 		build();
 	}

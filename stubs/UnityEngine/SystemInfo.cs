@@ -7,6 +7,5 @@ namespace UnityEngine {
 		public static int systemMemorySize { get { return 4096; } }
 		public static int graphicsMemorySize { get { return 1024; } }
 		public static string graphicsDeviceVersion { get { return "OpenGL 4.1 (stand-in)"; } }
-		public static string deviceUniqueIdentifier { get { return "5a1d7e0c3b9f42e6a8d4c07b1f2e9a63"; } }
 	}
 }

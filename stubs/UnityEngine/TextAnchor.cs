@@ -2,13 +2,6 @@
 namespace UnityEngine {
 	public enum TextAnchor {
 		UpperLeft,
-		UpperCenter,
-		UpperRight,
-		MiddleLeft,
-		MiddleCenter,
-		MiddleRight,
-		LowerLeft,
-		LowerCenter,
-		LowerRight
+		MiddleLeft = 3
 	}
 }

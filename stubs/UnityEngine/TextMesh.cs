@@ -8,14 +8,10 @@ namespace UnityEngine {
 
 		public string text = "";
 		public Font font;
-		public int fontSize;
 		public float characterSize = 1f;
 		public Color color = Color.white;
 		public bool richText = true;
 		public TextAnchor anchor = TextAnchor.UpperLeft;
-		public TextAlignment alignment = TextAlignment.Left;
-		public float lineSpacing = 1f;
-		public float offsetZ;
 
 		// Corners of the text's box in local space, placed around the pivot by the anchor; none for empty text.
 		internal Vector3[] LocalCorners() {
@@ -28,10 +24,10 @@ namespace UnityEngine {
 				return new Vector3[0];
 			}
 			float w = longest * characterSize * charWidth;
-			float h = characterSize * lineHeight * (1f + (lines.Length - 1) * lineSpacing);
+			float h = characterSize * lineHeight * lines.Length;
 			int column = (int)anchor % 3;
 			int row = (int)anchor / 3;
-			Vector3 center = new Vector3(w * 0.5f * (1 - column), h * 0.5f * (row - 1), offsetZ);
+			Vector3 center = new Vector3(w * 0.5f * (1 - column), h * 0.5f * (row - 1), 0f);
 			return Renderer.BoxCorners(center, new Vector3(w, h, 0f));
 		}
 	}

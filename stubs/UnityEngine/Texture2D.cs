@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.Texture2D): size and format only, no pixels.
+// Stand-in for the Unity engine (UnityEngine.Texture2D): size only, no pixels.
 using System;
 using System.Buffers.Binary;
 
@@ -14,13 +14,11 @@ namespace UnityEngine {
 		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) {
 			m_width = width;
 			m_height = height;
-			format = textureFormat;
 			this.mipChain = mipChain;
 		}
 
 		public override int width { get { return m_width; } }
 		public override int height { get { return m_height; } }
-		public TextureFormat format { get; private set; }
 
 		public int mipmapCount {
 			get {
@@ -51,11 +49,7 @@ namespace UnityEngine {
 			}
 			m_width = BinaryPrimitives.ReadInt32BigEndian(data.AsSpan(16));
 			m_height = BinaryPrimitives.ReadInt32BigEndian(data.AsSpan(20));
-			format = TextureFormat.ARGB32;
 			return true;
-		}
-
-		public void Apply() {
 		}
 	}
 }

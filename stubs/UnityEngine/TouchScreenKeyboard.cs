@@ -5,7 +5,7 @@ namespace UnityEngine {
 
 		public string text;
 		public bool active = true;
-		public bool done { get; internal set; }
+		public bool done { get; }
 
 		TouchScreenKeyboard(string text) {
 			this.text = text ?? "";

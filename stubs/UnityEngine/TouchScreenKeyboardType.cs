@@ -1,13 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.TouchScreenKeyboardType): the enum, with Unity's values.
 namespace UnityEngine {
 	public enum TouchScreenKeyboardType {
-		Default,
-		ASCIICapable,
-		NumbersAndPunctuation,
-		URL,
-		NumberPad,
-		PhonePad,
-		NamePhonePad,
-		EmailAddress
+		Default
 	}
 }

@@ -37,11 +37,6 @@ public class Transform : Component, IEnumerable {
 		set { m_scale = value; Changed(); }
 	}
 
-	public Vector3 localEulerAngles {
-		get { return m_rot.eulerAngles; }
-		set { localRotation = Quaternion.Euler(value); }
-	}
-
 	public Vector3 position {
 		get { return (object)m_parent == null ? m_pos : m_parent.TransformPoint(m_pos); }
 		set { localPosition = (object)m_parent == null ? value : m_parent.InverseTransformPoint(value); }
@@ -50,11 +45,6 @@ public class Transform : Component, IEnumerable {
 	public Quaternion rotation {
 		get { return (object)m_parent == null ? m_rot : m_parent.rotation * m_rot; }
 		set { localRotation = (object)m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
-	}
-
-	public Vector3 eulerAngles {
-		get { return rotation.eulerAngles; }
-		set { rotation = Quaternion.Euler(value); }
 	}
 
 	public Vector3 lossyScale {
@@ -91,14 +81,6 @@ public class Transform : Component, IEnumerable {
 	public Transform parent {
 		get { return m_parent; }
 		set { SetParent(value, true); }
-	}
-
-	public Transform root {
-		get { return (object)m_parent == null ? this : m_parent.root; }
-	}
-
-	public void SetParent(Transform parent) {
-		SetParent(parent, true);
 	}
 
 	public void SetParent(Transform parent, bool worldPositionStays) {

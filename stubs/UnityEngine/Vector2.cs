@@ -24,8 +24,6 @@ public struct Vector2 {
 	public static Vector2 zero { get { return new Vector2(0, 0); } }
 	public static Vector2 one { get { return new Vector2(1, 1); } }
 	public static Vector2 up { get { return new Vector2(0, 1); } }
-	public static Vector2 down { get { return new Vector2(0, -1); } }
-	public static Vector2 left { get { return new Vector2(-1, 0); } }
 	public static Vector2 right { get { return new Vector2(1, 0); } }
 
 	public float sqrMagnitude {
@@ -43,14 +41,6 @@ public struct Vector2 {
 		}
 	}
 
-	public static float Distance(Vector2 a, Vector2 b) {
-		return (a - b).magnitude;
-	}
-
-	public static float Dot(Vector2 a, Vector2 b) {
-		return a.x * b.x + a.y * b.y;
-	}
-
 	public static Vector2 Lerp(Vector2 a, Vector2 b, float t) {
 		t = Mathf.Clamp01(t);
 		return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
@@ -60,7 +50,6 @@ public struct Vector2 {
 	public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
 	public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
 	public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
-	public static Vector2 operator *(float d, Vector2 a) { return new Vector2(a.x * d, a.y * d); }
 	public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
 	public static bool operator ==(Vector2 lhs, Vector2 rhs) { return (lhs - rhs).sqrMagnitude < 1e-10f; }
 	public static bool operator !=(Vector2 lhs, Vector2 rhs) { return !(lhs == rhs); }

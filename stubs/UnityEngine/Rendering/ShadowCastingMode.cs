@@ -2,8 +2,6 @@
 namespace UnityEngine.Rendering {
 	public enum ShadowCastingMode {
 		Off,
-		On,
-		TwoSided,
-		ShadowsOnly
+		On
 	}
 }
