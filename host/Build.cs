@@ -73,8 +73,8 @@ namespace Host {
 			return go;
 		}
 
-		public static GameObject Go(string name, Transform parent, float x, float y, float z = 0f, bool active = true) {
-			return Go(name, parent, new Vector3(x, y, z), active);
+		public static GameObject Go(string name, Transform parent, float x, float y, float z = 0f) {
+			return Go(name, parent, new Vector3(x, y, z));
 		}
 
 		/// <summary>
@@ -84,8 +84,8 @@ namespace Host {
 			return Go(name, parent, position, active).AddComponent<T>();
 		}
 
-		public static T Make<T>(string name, Transform parent, float x, float y, float z = 0f, bool active = true) where T : Component {
-			return Make<T>(name, parent, new Vector3(x, y, z), active);
+		public static T Make<T>(string name, Transform parent, float x, float y, float z = 0f) where T : Component {
+			return Make<T>(name, parent, new Vector3(x, y, z));
 		}
 
 		/// <summary>
@@ -96,31 +96,27 @@ namespace Host {
 			return EngineHost.CreateAsset(name);
 		}
 
-		public static void Sprite(TwoDeeSprite sprite, string texture, string atlas = kAtlas) {
-			sprite.SetAtlas(atlas);
+		public static void Sprite(TwoDeeSprite sprite, string texture) {
+			sprite.SetAtlas(kAtlas);
 			if (texture != null) {
 				sprite.SetTexture(texture);
 			}
 		}
 
 		/// <summary>
-		/// A TwoDeeSprite showing texture from atlas (the atlas's first texture when null).
+		/// A TwoDeeSprite showing texture from the atlas (its first texture when null).
 		/// </summary>
-		public static TwoDeeSprite Sprite(string name, Transform parent, Vector3 position, string texture = null, string atlas = kAtlas, bool active = true) {
+		public static TwoDeeSprite Sprite(string name, Transform parent, Vector3 position, string texture = null, bool active = true) {
 			TwoDeeSprite sprite = Make<TwoDeeSprite>(name, parent, position, active);
-			Sprite(sprite, texture, atlas);
+			Sprite(sprite, texture);
 			return sprite;
-		}
-
-		public static TwoDeeSprite Sprite(string name, Transform parent, float x, float y, string texture = null) {
-			return Sprite(name, parent, new Vector3(x, y, 0f), texture);
 		}
 
 		/// <summary>
 		/// A plain coloured panel (e.g. a fading overlay), scaled to width by height units.
 		/// </summary>
 		public static TwoDeeSprite Panel(string name, Transform parent, Vector3 position, Color color, float width, float height, bool active = true) {
-			TwoDeeSprite sprite = Sprite(name, parent, position, "threes_buttonUp", kAtlas, active);
+			TwoDeeSprite sprite = Sprite(name, parent, position, "threes_buttonUp", active);
 			sprite.color = color;
 			sprite.scaleX = width / 64f;
 			sprite.scaleY = height / 32f;
@@ -130,8 +126,8 @@ namespace Host {
 		/// <summary>
 		/// A LetterSpacer with its pool of TextMesh characters already made, as the editor saves it.
 		/// </summary>
-		public static LetterSpacer Text(string name, Transform parent, Vector3 position, string text, float characterSize = 4f, int maxCharacters = 32, bool active = true) {
-			LetterSpacer label = Make<LetterSpacer>(name, parent, position, active);
+		public static LetterSpacer Text(string name, Transform parent, Vector3 position, string text, float characterSize = 4f, int maxCharacters = 32) {
+			LetterSpacer label = Make<LetterSpacer>(name, parent, position);
 			Text(label, text, characterSize, maxCharacters);
 			return label;
 		}
@@ -141,7 +137,7 @@ namespace Host {
 		}
 
 		public static void Text(LetterSpacer label, string text, float characterSize, int maxCharacters) {
-			label.text = text ?? string.Empty;
+			label.text = text;
 			label.font = font;
 			label.characterSize = characterSize;
 			label.maxCharacters = maxCharacters;
@@ -170,8 +166,8 @@ namespace Host {
 		/// <summary>
 		/// A LetterSpacer with the LocalizedText that feeds it.
 		/// </summary>
-		public static LocalizedText LocalizedText(string name, Transform parent, Vector3 position, string text, float characterSize = 4f, int maxCharacters = 48, bool active = true) {
-			LetterSpacer label = Text(name, parent, position, text, characterSize, maxCharacters, active);
+		public static LocalizedText LocalizedText(string name, Transform parent, Vector3 position, string text, float characterSize = 4f, int maxCharacters = 48) {
+			LetterSpacer label = Text(name, parent, position, text, characterSize, maxCharacters);
 			return label.gameObject.AddComponent<LocalizedText>();
 		}
 

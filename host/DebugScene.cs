@@ -1,3 +1,4 @@
+using Host;
 using UnityEngine;
 
 /// <summary>
@@ -8,25 +9,20 @@ using UnityEngine;
 /// </summary>
 public static class DebugScene {
 	public static void Register() {
-		EngineHost.RegisterScene("x4Debug", BuildDebug);
-		EngineHost.RegisterScene("ClearData", () => new GameObject("ClearData", typeof(ClearData)));
+		Boot.Scene("x4Debug", BuildDebug);
+		Boot.Scene("ClearData", delegate { Build.Make<ClearData>("ClearData", null); });
 	}
 
 	static void BuildDebug() {
-		Diagnostics diagnostics = new GameObject("Diagnostics").AddComponent<Diagnostics>();
+		Diagnostics diagnostics = Build.Make<Diagnostics>("Diagnostics", null);
 		diagnostics.outputToConsole = true;
 		diagnostics.ToggleCheats();
 
-		// Both labels read their text field in Awake, so it is set while the object is inactive.
-		GameObject fps = new GameObject("FpsLabel");
-		fps.SetActive(false);
-		fps.AddComponent<FpsLabel>().fpsText = MakeText(fps);
-		fps.SetActive(true);
+		FpsLabel fps = Build.Make<FpsLabel>("FpsLabel", null);
+		fps.fpsText = MakeText(fps.gameObject);
 
-		GameObject version = new GameObject("VersionLabel");
-		version.SetActive(false);
-		version.AddComponent<VersionLabel>().versionText = MakeText(version);
-		version.SetActive(true);
+		VersionLabel version = Build.Make<VersionLabel>("VersionLabel", null);
+		version.versionText = MakeText(version.gameObject);
 	}
 
 	// Right-aligned text, so it stays inside the corner it is pinned to.

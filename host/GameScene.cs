@@ -28,7 +28,7 @@ namespace Host {
 			threes.ui.newCardMenu = BuildNewCardMenu();
 			Tutorial tutorial = Host.Build.Make<Tutorial>("Tutorial", null);
 			tutorial.skipMenu = BuildSkipMenu();
-			Host.Build.Make<Loader>("Loader", null).menuScene = "x2Menus";
+			Host.Build.Make<Loader>("Loader", null);
 			CardMenus.Build();
 			PiecesScene.Build(threes);
 		}
@@ -147,12 +147,11 @@ namespace Host {
 		}
 
 		/// <summary>
-		/// The title screen: the title letters come to rest under Title; "Play" starts or resumes.
+		/// The title screen: the intro's title letters come to rest under it; "Play" starts or resumes.
 		/// </summary>
 		static MainMenu BuildMainMenu() {
 			MainMenu menu = Host.Build.Make<MainMenu>("MainMenu", null);
 			menu.buttons = new SimpleButton[0];
-			menu.titleParent = Host.Build.Go("Title", menu.transform).transform;
 			Host.Build.Button("Play", menu.transform, new Vector3(0f, -200f, -10f), 320f, 110f, "Play");
 			return menu;
 		}

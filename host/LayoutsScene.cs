@@ -21,7 +21,7 @@ namespace Host {
 		/// <summary>
 		/// Backs come in families: ranks 1-3, 4-6, 7-8, then one per rank.
 		/// </summary>
-		public static string BackType(int rank) {
+		static string BackType(int rank) {
 			if (rank <= 3) {
 				return "threes_ranks123";
 			}
@@ -34,7 +34,7 @@ namespace Host {
 			return "threes_rank" + rank;
 		}
 
-		public static FaceLayout.FaceData Face(int rank) {
+		static FaceLayout.FaceData Face(int rank) {
 			string backType = BackType(rank);
 			string pupil = "threes_pupil" + rank;
 			// Bigger cards carry their face a little higher.

@@ -22,7 +22,7 @@ namespace Host {
 		public static bool quit;
 
 		public static string Run(string command) {
-			string message = Do(command == null ? string.Empty : command.Trim());
+			string message = Do(command.Trim());
 			if (quit) {
 				return message ?? "bye";
 			}
@@ -166,7 +166,7 @@ namespace Host {
 			return null;
 		}
 
-		public static SimpleButton FindButton(string name) {
+		static SimpleButton FindButton(string name) {
 			foreach (SimpleButton button in ActiveButtons()) {
 				if (string.Equals(button.name, name, StringComparison.OrdinalIgnoreCase)) {
 					return button;

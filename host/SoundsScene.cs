@@ -12,7 +12,6 @@ namespace Host {
 			VoMusic music = Host.Build.Make<VoMusic>("VoMusic", null);
 			music.gameObject.AddComponent<AudioSource>().playOnAwake = false;
 			music.music = Host.Build.Silent("music", 60f);
-			music.volume = 1f;
 			Host.Build.Make<VoiceCore>("VoiceCore", null);
 		}
 	}

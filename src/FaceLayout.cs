@@ -65,7 +65,6 @@ public class FaceLayout : VoSingleton<FaceLayout> {
 	public string atlas;
 	
 	public static int GetAtlasIndex() {
-		int index = TwoDeeSpriteInternal.GetAtlasIndex(I.atlas + TwoDeeManager.GetCurrentPalette(), false);
-		return index >= 0 ? index : TwoDeeSpriteInternal.GetAtlasIndex(I.atlas);
+		return TwoDeeSpriteInternal.GetAtlasIndex(I.atlas + TwoDeeManager.GetCurrentPalette());
 	}
 }

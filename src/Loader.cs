@@ -9,7 +9,7 @@ using System.Collections.Generic;
 /// </summary>
 public class Loader : VoSingleton<Loader>
 {
-	public string menuScene = "x2Menus";
+	private const string kMenuScene = "x2Menus";
 
 	private Dictionary<string, GameObject> objects = new Dictionary<string, GameObject>();
 	private List<string> loadedScenes = new List<string>();
@@ -23,10 +23,10 @@ public class Loader : VoSingleton<Loader>
 	public GameObject GetGameObject(string path)
 	{
 		GameObject go = Find(path);
-		if (go == null && !IsLoaded(menuScene) && !waiting.ContainsKey(menuScene))
+		if (go == null && !IsLoaded(kMenuScene) && !waiting.ContainsKey(kMenuScene))
 		{
-			Application.LoadLevelAdditive(menuScene);
-			loadedScenes.Add(menuScene);
+			Application.LoadLevelAdditive(kMenuScene);
+			loadedScenes.Add(kMenuScene);
 			go = Find(path);
 		}
 		if (go == null)
@@ -48,19 +48,9 @@ public class Loader : VoSingleton<Loader>
 		}
 
 		GameObject prefab = Resources.Load(path) as GameObject;
-		if (prefab == null)
-		{
-			Debug.LogError("Loader: nothing to load under " + path);
-			return null;
-		}
-
 		go = Instantiate(prefab) as GameObject;
 		go.name = prefab.name;
-		// Its Awake may have registered it already.
-		if (Find(path) == null)
-		{
-			objects[path] = go;
-		}
+		objects[path] = go;
 		return go;
 	}
 

@@ -24,7 +24,7 @@ public class Localizer : VoSingleton<Localizer> {
 			Load();
 		}
 		string value;
-		if (key != null && strings.TryGetValue(key, out value)) {
+		if (strings.TryGetValue(key, out value)) {
 			return value;
 		}
 		return key;
@@ -40,10 +40,6 @@ public class Localizer : VoSingleton<Localizer> {
 	private void Load() {
 		strings = new Dictionary<string, string>();
 		TextAsset asset = Resources.Load<TextAsset>("Localization/English");
-		if (asset == null) {
-			Debug.LogError("Strings at Localization/English not found!");
-			return;
-		}
 		string[] lines = asset.text.Split('\n');
 		for (int i = 0; i < lines.Length; i++) {
 			string line = lines[i].TrimEnd('\r');

@@ -8,11 +8,6 @@ public class MainMenu : Menu
 {
 	public static MainMenu instance;
 
-	public Transform titleParent;
-
-	[System.NonSerialized]
-	public LetterSpacer[] title;
-
 	void Awake()
 	{
 		instance = this;
@@ -35,11 +30,9 @@ public class MainMenu : Menu
 	/// </summary>
 	public void OwnTitle(LetterSpacer[] letters)
 	{
-		title = letters;
-		Transform parent = titleParent != null ? titleParent : transform;
 		for (int i = 0; i < letters.Length; i++)
 		{
-			letters[i].transform.parent = parent;
+			letters[i].transform.parent = transform;
 		}
 	}
 

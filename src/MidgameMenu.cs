@@ -3,13 +3,14 @@ using System.Collections;
 
 /// <summary>
 /// The in-game bar. "Pause" saves the game and returns to the main menu; "Challenges" saves it and
-/// opens the challenge list, whose Back loads it again. The bar slides by hiddenOffset.
+/// opens the challenge list, whose Back loads it again. The bar slides up out of view to hide.
 /// </summary>
 public class MidgameMenu : Menu
 {
+	private const float kMoveTime = 0.3f;
+	private static readonly Vector3 kHiddenOffset = new Vector3(0f, 200f, 0f);
+
 	public Transform bar;
-	public Vector3 hiddenOffset = new Vector3(0f, 200f, 0f);
-	public float moveTime = 0.3f;
 
 	private Vector3 shownPosition;
 	private bool awoken;
@@ -75,7 +76,7 @@ public class MidgameMenu : Menu
 
 		// A newer move stops the one running.
 		moveId++;
-		Vector3 target = show ? shownPosition : shownPosition + hiddenOffset;
+		Vector3 target = show ? shownPosition : shownPosition + kHiddenOffset;
 		if (instant || !gameObject.activeInHierarchy)
 		{
 			bar.localPosition = target;
@@ -88,7 +89,7 @@ public class MidgameMenu : Menu
 	{
 		Vector3 start = bar.localPosition;
 		float t = 0f;
-		while (t < moveTime)
+		while (t < kMoveTime)
 		{
 			yield return null;
 			if (id != moveId)
@@ -96,7 +97,7 @@ public class MidgameMenu : Menu
 				yield break;
 			}
 			t += Time.deltaTime;
-			bar.localPosition = Vector3.Lerp(start, target, VoHelp.Smooth(Mathf.Clamp01(t / moveTime)));
+			bar.localPosition = Vector3.Lerp(start, target, VoHelp.Smooth(t / kMoveTime));
 		}
 	}
 }

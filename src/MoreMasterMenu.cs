@@ -2,16 +2,16 @@ using UnityEngine;
 
 /// <summary>
 /// The menus after a scored game: pageMenus (game over, records, stats) side by side under pages,
-/// one page width apart. A horizontal drag past turnDistance of a page, or a horizontal flick,
+/// one screen width apart. A horizontal drag past a quarter of the screen, or a horizontal flick,
 /// turns to the next page. Leaving any page (Retry, Menu) closes the whole menu.
 /// </summary>
 public class MoreMasterMenu : Menu
 {
+	private const float kTurnDistance = 0.25f;
+
 	public Transform pages;
 	public Menu[] pageMenus;
 	public int challengePage = 1;
-	public float pageWidth;
-	public float turnDistance = 0.25f;
 
 	[System.NonSerialized]
 	public bool onChallengeMenu;
@@ -39,7 +39,7 @@ public class MoreMasterMenu : Menu
 	{
 		base.Activate(deactivate);
 
-		float width = GetPageWidth();
+		float width = GameCamera.GetWidth();
 		for (int i = 0; i < pageMenus.Length; i++)
 		{
 			Transform pageTrans = pageMenus[i].transform;
@@ -85,7 +85,7 @@ public class MoreMasterMenu : Menu
 			}
 		}
 
-		float width = GetPageWidth();
+		float width = GameCamera.GetWidth();
 
 		bool touching = false;
 		TouchArray slides = VoInput.GetSlides();
@@ -113,7 +113,7 @@ public class MoreMasterMenu : Menu
 			if (slidingHoriz)
 			{
 				int turn = 0;
-				if (Mathf.Abs(drag) > width * turnDistance)
+				if (Mathf.Abs(drag) > width * kTurnDistance)
 				{
 					turn = drag < 0f ? 1 : -1;
 				}
@@ -143,10 +143,5 @@ public class MoreMasterMenu : Menu
 		float target = -page * width + drag;
 		pos.x = slidingHoriz ? target : Mathf.Lerp(pos.x, target, Time.deltaTime * 10f);
 		pages.localPosition = pos;
-	}
-
-	private float GetPageWidth()
-	{
-		return pageWidth > 0f ? pageWidth : GameCamera.GetWidth();
 	}
 }

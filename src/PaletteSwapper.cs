@@ -13,7 +13,7 @@ public static class PaletteSwapper {
 	public static PaletteType GetCurrentPalette() {
 		string palette = TwoDeeManager.GetCurrentPalette();
 		PaletteType type;
-		if (string.IsNullOrEmpty(palette) || !Enum.TryParse<PaletteType>(palette, out type)) {
+		if (!Enum.TryParse<PaletteType>(palette, out type)) {
 			return PaletteType.Normal;
 		}
 		return type;

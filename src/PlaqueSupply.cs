@@ -53,20 +53,15 @@ public class PlaqueSupply : MonoBehaviour
 			line.player.color = color;
 			line.score.color = color;
 
-			AnimTile card = line.tile as AnimTile;
-			if (card != null && score.rank > 0)
+			if (score.rank > 0)
 			{
-				card.SetValue(Threes.GetValue(score.rank));
+				((AnimTile)line.tile).SetValue(Threes.GetValue(score.rank));
 			}
 		}
 	}
 
 	public void HidePlaques()
 	{
-		if (lines == null)
-		{
-			return;
-		}
 		for (int i = 0; i < lines.Length; i++)
 		{
 			lines[i].Hide();

@@ -102,9 +102,7 @@ public class Tile : MonoBehaviour {
 	}
 	
 	public void Refresh() {
-		if (slot != null) {
-			SetSlot(slot);
-		}
+		SetSlot(slot);
 	}
 	
 	public void GotoCoords(Vector2 coords) {
@@ -117,9 +115,7 @@ public class Tile : MonoBehaviour {
 	}
 	
 	public void SetPosition() {
-		if (slot != null) {
-			GotoCoords(slot.coords);
-		}
+		GotoCoords(slot.coords);
 	}
 	
 	public void Appear(float p) {
@@ -184,10 +180,6 @@ public class Tile : MonoBehaviour {
 		}
 		
 		previewed = false;
-		
-		if (slot == null) {
-			return;
-		}
 		
 		if (!moving) {
 			offsetFrom = containerTrans.localPosition;
@@ -337,24 +329,17 @@ public class Tile : MonoBehaviour {
 	/// A plain card has no face animation, so nothing starts.
 	/// </summary>
 	public virtual bool PlayAnimation(string aniName, float timeScale = 1f, bool flip = false) {
-		SetupAnimation(aniName, flip);
 		return false;
 	}
 	
 	public virtual void SetupAnimation(string aniName, bool flip = false) {
-		if (faceAnim) {
-			faceAnim.Stop();
-		}
 	}
 	
 	public virtual void GotoAnimationP(float p) {
-		if (faceAnim) {
-			faceAnim.GotoP(p);
-		}
 	}
 	
 	private bool MergesPastTop(Vector2 dir) {
-		if (!Ending.isReady || slot == null) {
+		if (!Ending.isReady) {
 			return false;
 		}
 		Slot target = Threes.GetSlot(Threes.Wrap(slot.coords, dir));

@@ -28,13 +28,10 @@ public class TwoDeeScreenInternal {
 		Vector3 up = cam.transform.up;
 		// Measured on the plane through the world origin that faces the camera, where the sprites lie.
 		float distance = -(cameraPos.x * forward.x + cameraPos.y * forward.y + cameraPos.z * forward.z);
-		if (distance <= 0f) {
-			distance = 1f;
-		}
 		Vector3 origin = cam.ViewportToWorldPoint(new Vector3(0f, 0f, distance));
-		float worldWidth = Length(cam.ViewportToWorldPoint(new Vector3(1f, 0f, distance)) - origin);
-		float worldHeight = Length(cam.ViewportToWorldPoint(new Vector3(0f, 1f, distance)) - origin);
-		float pixelRatio = worldHeight > 0f ? height / worldHeight : 0f;
+		float worldWidth = (cam.ViewportToWorldPoint(new Vector3(1f, 0f, distance)) - origin).magnitude;
+		float worldHeight = (cam.ViewportToWorldPoint(new Vector3(0f, 1f, distance)) - origin).magnitude;
+		float pixelRatio = height / worldHeight;
 		
 		m_dirty = width != m_width || height != m_height || worldWidth != m_worldWidth || worldHeight != m_worldHeight
 			|| cameraPos != m_cameraPos || origin != m_origin || up != m_up || right != m_right || forward != m_forward
@@ -60,9 +57,5 @@ public class TwoDeeScreenInternal {
 		Gizmos.DrawLine(m_origin + across, m_origin + across + along);
 		Gizmos.DrawLine(m_origin + across + along, m_origin + along);
 		Gizmos.DrawLine(m_origin + along, m_origin);
-	}
-	
-	static float Length(Vector3 v) {
-		return Mathf.Sqrt(v.x * v.x + v.y * v.y + v.z * v.z);
 	}
 }

@@ -22,11 +22,10 @@ public static class VoAudio {
 	}
 
 	/// <summary>
-	/// Returns the source playing the clip, or null when nothing plays (no clip, or a sound effect
-	/// while effects are off).
+	/// Returns the source playing the clip, or null for a sound effect while effects are off.
 	/// </summary>
 	public static AudioSource Play(AudioClip clip, float volume, bool sfx) {
-		if(clip == null || (sfx && !sfxEnabled)) {
+		if(sfx && !sfxEnabled) {
 			return null;
 		}
 
@@ -37,7 +36,7 @@ public static class VoAudio {
 
 		AudioSource source = null;
 		foreach(AudioSource s in sources) {
-			if(s != null && !s.isPlaying) {
+			if(!s.isPlaying) {
 				source = s;
 				break;
 			}

@@ -16,9 +16,6 @@ public static class VoDevices {
 
 	public static string localId {
 		get {
-			if(id == null) {
-				Initialize();
-			}
 			return id;
 		}
 	}
@@ -38,10 +35,6 @@ public static class VoDevices {
 
 	// Rereads the device list, adding this device when it is missing.
 	public static void CalculateDeviceCounts() {
-		if(id == null) {
-			Initialize();
-			return;
-		}
 		devices = new List<string>(VoRemember.String(kDeviceListKey).Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
 		localIndex = devices.IndexOf(id);
 		if(localIndex < 0) {
@@ -52,9 +45,6 @@ public static class VoDevices {
 	}
 
 	public static int Count() {
-		if(id == null) {
-			Initialize();
-		}
 		return devices.Count;
 	}
 

@@ -6,7 +6,6 @@ using UnityEngine;
 /// </summary>
 public class VoMusic : VoSingleton<VoMusic> {
 	public AudioClip music;
-	public float volume = 1f;
 
 	// How far the music is faded down: 0 full volume, 1 silent.
 	public static float volumeQuiet = 0f;
@@ -27,9 +26,6 @@ public class VoMusic : VoSingleton<VoMusic> {
 	public void Begin() {
 		begun = true;
 		source = GetComponent<AudioSource>();
-		if(source == null) {
-			source = gameObject.AddComponent<AudioSource>();
-		}
 		source.clip = music;
 		source.loop = true;
 		Refresh();
@@ -40,14 +36,13 @@ public class VoMusic : VoSingleton<VoMusic> {
 	}
 
 	private void Refresh() {
-		if(!begun || source == null) {
+		if(!begun) {
 			return;
 		}
-		source.volume = volume * (1f - Mathf.Clamp01(volumeQuiet));
-		bool play = musicOn && source.clip != null;
-		if(play && !source.isPlaying) {
+		source.volume = 1f - volumeQuiet;
+		if(musicOn && !source.isPlaying) {
 			source.Play();
-		} else if(!play && source.isPlaying) {
+		} else if(!musicOn && source.isPlaying) {
 			source.Stop();
 		}
 	}

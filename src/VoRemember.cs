@@ -17,12 +17,11 @@ public static class VoRemember {
 	public static bool newVersion = false;
 
 	private const string kCryptoPrefix = "Crypto_";
-	private const string kLoadedKey = "VoRememberLoaded";
 
+	// FirstScene stores the version at the end of the first start.
 	public static void Load() {
-		firstRun = !PlayerPrefs.HasKey(kLoadedKey) && !PlayerPrefs.HasKey("Version");
+		firstRun = !PlayerPrefs.HasKey("Version");
 		newVersion = String("Version") != kCurrentVersion;
-		PlayerPrefs.SetInt(kLoadedKey, 1);
 	}
 
 	public static void Clear() {
@@ -54,8 +53,7 @@ public static class VoRemember {
 	}
 
 	public static string String(string key) {
-		string value = PlayerPrefs.GetString(key, string.Empty);
-		return value == null ? string.Empty : value;
+		return PlayerPrefs.GetString(key, string.Empty);
 	}
 
 	public static void String(string key, string value) {
