@@ -5,16 +5,6 @@ using Xunit;
 
 public class AdTests : EngineTest {
 	public AdTests() {
-		// The SDK's events are static: handlers of objects from earlier tests (gone without OnDisable) are dropped.
-		AdinCubeRewardedEventManager.OnAdFetched = null;
-		AdinCubeRewardedEventManager.OnFetchError = null;
-		AdinCubeRewardedEventManager.OnAdShown = null;
-		AdinCubeRewardedEventManager.OnAdCompleted = null;
-		AdinCubeRewardedEventManager.OnAdHidden = null;
-		AdinCubeRewardedEventManager.OnError = null;
-		AdinCubeUserConsentEventManager.OnAccepted = null;
-		AdinCubeInterstitialEventManager.OnAdShown = null;
-		AdinCubeBannerEventManager.OnAdShown = null;
 		VoInput.disabled = false;
 		VoMusic.SetState(true);
 	}

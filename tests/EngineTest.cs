@@ -26,6 +26,16 @@ public abstract class EngineTest : IDisposable {
 		Stats.ranks = new List<int>();
 		Stats.rankFound = new bool[13];
 		Stats.alreadyLoaded = false;
+		// The ad SDK's events are static: handlers of ad objects from earlier tests (gone without OnDisable) are dropped.
+		AdinCubeRewardedEventManager.OnAdFetched = null;
+		AdinCubeRewardedEventManager.OnFetchError = null;
+		AdinCubeRewardedEventManager.OnAdShown = null;
+		AdinCubeRewardedEventManager.OnAdCompleted = null;
+		AdinCubeRewardedEventManager.OnAdHidden = null;
+		AdinCubeRewardedEventManager.OnError = null;
+		AdinCubeUserConsentEventManager.OnAccepted = null;
+		AdinCubeInterstitialEventManager.OnAdShown = null;
+		AdinCubeBannerEventManager.OnAdShown = null;
 	}
 
 	// What a quit and a new start do to saved values: the prefs are written, then read again from the file.

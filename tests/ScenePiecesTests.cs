@@ -8,16 +8,6 @@ using Xunit;
 /// The small pieces where the host's scenes hold them, run through the started game.
 /// </summary>
 public class ScenePiecesTests : EngineTest {
-	public ScenePiecesTests() {
-		// The SDK's events are static: handlers of ad managers from earlier tests are dropped.
-		AdinCubeRewardedEventManager.OnAdFetched = null;
-		AdinCubeRewardedEventManager.OnFetchError = null;
-		AdinCubeRewardedEventManager.OnAdShown = null;
-		AdinCubeRewardedEventManager.OnAdCompleted = null;
-		AdinCubeRewardedEventManager.OnAdHidden = null;
-		AdinCubeRewardedEventManager.OnError = null;
-	}
-
 	// A returning player: the tutorial is done, so the intro ends on the main menu.
 	static string StartGame(bool debug = false) {
 		VoRemember.Bool("CompletedTutorial", true);
