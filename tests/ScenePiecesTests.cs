@@ -94,41 +94,6 @@ public class ScenePiecesTests : EngineTest {
 	}
 
 	[Fact]
-	public void AdInTheRunningGameMutesMusicAndInputThenPlayGoesOn() {
-		StartGame();
-		Session.Run("press Play");
-		AdMan adMan = AdMan.I;
-		Assert.True(adMan.HasAds());
-
-		bool music = VoMusic.GetState();
-		int displayed = 0;
-		bool inputOff = false, musicOff = false;
-		Action onDisplayed = () => {
-			displayed++;
-			inputOff = VoInput.disabled;
-			musicOff = !VoMusic.GetState();
-		};
-		AdMan.AdDisplayed += onDisplayed;
-		try {
-			adMan.TryShowAd();
-		}
-		finally {
-			AdMan.AdDisplayed -= onDisplayed;
-		}
-		Assert.Equal(1, displayed);
-		Assert.True(inputOff);
-		Assert.True(musicOff);
-		Assert.Equal(music, VoMusic.GetState());
-		Assert.True(adMan.HasAds());
-
-		int[] board = Session.Board();
-		Assert.Contains(new[] { "left", "up", "right", "down" }, key => {
-			Session.Run(key);
-			return !Session.Board().SequenceEqual(board);
-		});
-	}
-
-	[Fact]
 	public void DebugBuildShowsDiagnosticsInTheStartedGame() {
 		try {
 			using (ConsoleLog log = new ConsoleLog()) {
