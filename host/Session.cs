@@ -14,6 +14,13 @@ namespace Host {
 	public static class Session {
 		public const float kPause = 0.75f;
 
+		// The commands that press one key.
+		static readonly Dictionary<string, KeyCode> keys = new Dictionary<string, KeyCode> {
+			{ "left", KeyCode.LeftArrow }, { "right", KeyCode.RightArrow }, { "up", KeyCode.UpArrow },
+			{ "down", KeyCode.DownArrow }, { "enter", KeyCode.Return }, { "back", KeyCode.Escape },
+			{ "backspace", KeyCode.Backspace },
+		};
+
 		static readonly FieldInfo futureValue = typeof(Threes).GetField("futureValue", BindingFlags.Instance | BindingFlags.NonPublic);
 
 		/// <summary>
@@ -40,28 +47,12 @@ namespace Host {
 				return null;
 			}
 			string verb = words[0].ToLowerInvariant();
+			KeyCode key;
+			if (keys.TryGetValue(verb, out key)) {
+				EngineHost.PressKey(key);
+				return null;
+			}
 			switch (verb) {
-			case "left":
-				EngineHost.PressKey(KeyCode.LeftArrow);
-				return null;
-			case "right":
-				EngineHost.PressKey(KeyCode.RightArrow);
-				return null;
-			case "up":
-				EngineHost.PressKey(KeyCode.UpArrow);
-				return null;
-			case "down":
-				EngineHost.PressKey(KeyCode.DownArrow);
-				return null;
-			case "enter":
-				EngineHost.PressKey(KeyCode.Return);
-				return null;
-			case "back":
-				EngineHost.PressKey(KeyCode.Escape);
-				return null;
-			case "backspace":
-				EngineHost.PressKey(KeyCode.Backspace);
-				return null;
 			case "swipe":
 				Vector2 dir;
 				if (words.Length < 2 || !Direction(words[1], out dir)) {
