@@ -59,6 +59,7 @@ public class MidgameMenu : Menu
 			break;
 		case "Challenges":
 			threes.SaveGameForReal();
+			threes.RecountScore();
 			// The list reads the board, so it opens before the board is cleared.
 			ChallengeMenu.Load().Activate(this);
 			threes.ExitGame(true);

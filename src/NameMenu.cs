@@ -64,6 +64,8 @@ public class NameMenu : Menu
 	public override void Activate(Menu deactivate = null)
 	{
 		base.Activate(deactivate);
+		// Clearing gone lets Done run again for a later showing of this menu.
+		gone = false;
 
 		if(Localizer.I.GetCurrentLanguage()==Language.Arabic) {
 			field.forceRightToLeft = true;
@@ -274,8 +276,6 @@ public class NameMenu : Menu
 			keyboard = TouchScreenKeyboard.Open(text, TouchScreenKeyboardType.Default, false, false, false, false);
 			Debug.Log("Show keyboard");
 		} 
-		// Clearing gone lets Done run again for a later showing of this menu.
-		gone = false;
 	}
 	
 	private void Done()

@@ -79,6 +79,18 @@ public class AfterGameTests : EngineTest {
 		Assert.Equal(new[] { "1  Ann  1,479" }, ScoreRows());
 	}
 
+	// The second enter comes after the plaque has arrived.
+	[Fact]
+	public void AQuickSecondEnterSignsTheScoreOnce() {
+		LoseAGame();
+		Session.Run("enter");
+		Session.Run("enter");
+		Session.Run("wait 3");
+
+		Assert.Equal(new[] { "1  Player  1,479" }, ScoreRows());
+		Assert.Equal(1, Stats.GetNumGames());
+	}
+
 	[Fact]
 	public void WithAutosignAndANameTheScoreIsSavedWithoutThePlaque() {
 		VoRemember.Bool("Autosign", true);
@@ -257,12 +269,16 @@ public class AfterGameTests : EngineTest {
 			Session.Run("wait 6");
 			Session.Run("press Play");
 			Session.Run("left");
+			Session.Run("up");
+			Session.Run("right");
+			Session.Run("down");
 			int[] board = Session.Board();
 			int score = board.Where(value => value >= 3).Sum(value => Threes.GetScore(value));
 			Session.Run("press Challenges");
 
 			Assert.True(ChallengeMenu.Load().activated);
 			List<string> lines = Session.TextLines();
+			Assert.Contains("Current Score  " + score, lines);
 			int at = lines.IndexOf("Current Score  " + score);
 			Assert.Equal(new[] { "Personal Best", "Bo  9,000", "You  5,000", "Best Card  " + board.Max() }, lines.Skip(at + 1).Take(4));
 			Assert.Contains("You  192", lines);
