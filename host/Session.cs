@@ -84,12 +84,18 @@ namespace Host {
 				}
 				EngineHost.Seconds(seconds);
 				return null;
+			case "leave":
+				EngineHost.Pause(true);
+				return null;
+			case "return":
+				EngineHost.Pause(false);
+				return null;
 			case "quit":
 				EngineHost.Quit();
 				quit = true;
 				return null;
 			}
-			return "unknown command: " + command + " (left right up down, swipe DIR, tap X Y, press NAME, type TEXT, enter, backspace, back, wait SECONDS, quit)";
+			return "unknown command: " + command + " (left right up down, swipe DIR, tap X Y, press NAME, type TEXT, enter, backspace, back, leave, return, wait SECONDS, quit)";
 		}
 
 		static bool Number(string text, out float value) {

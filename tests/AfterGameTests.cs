@@ -79,6 +79,22 @@ public class AfterGameTests : EngineTest {
 		Assert.Equal(new[] { "1  Ann  1,479" }, ScoreRows());
 	}
 
+	[Fact]
+	public void LeavingTheAppWithThePlaqueOpenSignsTheScoreOnceUnderTheTypedName() {
+		LoseAGame();
+		for (int i = 0; i < 6; i++) {
+			Session.Run("backspace");
+		}
+		Session.Run("type Ann");
+		Session.Run("leave");
+		Session.Run("return");
+		Session.Run("wait 3");
+
+		Assert.Equal("Ann", NameMenu.GetName());
+		Assert.Equal(new[] { "1  Ann  1,479" }, ScoreRows());
+		Assert.Equal(1, Stats.GetNumGames());
+	}
+
 	// The second enter comes after the plaque has arrived.
 	[Fact]
 	public void AQuickSecondEnterSignsTheScoreOnce() {
