@@ -55,6 +55,13 @@ public class AfterGameTests : EngineTest {
 		return Session.TextLines().Where(line => Regex.IsMatch(line, @"^\d+  \S+  [\d,]+$")).ToList();
 	}
 
+	// Deletes the offered name, "Player", letter by letter.
+	static void ClearTheName() {
+		for (int i = 0; i < 6; i++) {
+			Session.Run("backspace");
+		}
+	}
+
 	static NameMenu Plaque() {
 		return (NameMenu)Threes.I.ui.namePlaque;
 	}
@@ -64,9 +71,7 @@ public class AfterGameTests : EngineTest {
 		LoseAGame();
 		Assert.True(Plaque().activated);
 		Assert.Equal("Player", Plaque().field.text);
-		for (int i = 0; i < 6; i++) {
-			Session.Run("backspace");
-		}
+		ClearTheName();
 		Assert.Equal(string.Empty, Plaque().field.text);
 		Session.Run("type Ann");
 		Session.Run("enter");
@@ -82,9 +87,7 @@ public class AfterGameTests : EngineTest {
 	[Fact]
 	public void LeavingTheAppWithThePlaqueOpenSignsTheScoreOnceUnderTheTypedName() {
 		LoseAGame();
-		for (int i = 0; i < 6; i++) {
-			Session.Run("backspace");
-		}
+		ClearTheName();
 		Session.Run("type Ann");
 		Session.Run("leave");
 		Session.Run("return");
@@ -133,9 +136,7 @@ public class AfterGameTests : EngineTest {
 	[Fact]
 	public void TypedNameDropsSemicolonsAndIsCutToMaxCharacters() {
 		LoseAGame();
-		for (int i = 0; i < 6; i++) {
-			Session.Run("backspace");
-		}
+		ClearTheName();
 		Session.Run("type a;b;cdefghijklmnopqrstuvwxyz");
 		Assert.Equal("abcdefghijklmnop", Plaque().field.text);
 		Session.Run("enter");
