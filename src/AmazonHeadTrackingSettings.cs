@@ -47,7 +47,7 @@ public class AmazonHeadTrackingSettings
 		// 0.017 m on a 0.068 m wide screen gives 0.75.
 		float x = ( localInput.x / screenSizeMeters.x ) + 0.5f;
 		float y = ( localInput.y / screenSizeMeters.y ) + 0.5f;
-		Vector3 center = headTrackingBoundingBox.center;
+		Vector3 center = headTrackingBoundingBox.bounds.center;
 		// Box corners are taken relative to its centre before projecting, and they clamp the
 		// viewport position.
 		viewportMin = Camera.main.WorldToViewportPoint( headTrackingBoundingBox.bounds.min - center );
@@ -90,7 +90,7 @@ public class AmazonHeadTrackingSettings
 	public Vector3 SetIndicatorOffset( Vector3 offset )
 	{
 		Initialize();
-		Vector3 center = indicatorGO.transform.parent.InverseTransformPoint( headTrackingBoundingBox.center );
+		Vector3 center = indicatorGO.transform.parent.InverseTransformPoint( headTrackingBoundingBox.bounds.center );
 		// Eases toward the target; at 60 fps each frame covers about a sixth (10/60) of the
 		// remaining gap.
 		indicatorGO.transform.localPosition = Vector3.Lerp( indicatorGO.transform.localPosition, center + offset, Time.deltaTime * 10 );
@@ -160,7 +160,7 @@ public class AmazonHeadTrackingSettings
 		
 		indicatorGO = Object.Instantiate( indicatorPrefab ) as GameObject;
 		indicatorGO.transform.parent = headTrackingBoundingBox.transform.parent;
-		indicatorGO.transform.position = headTrackingBoundingBox.center;
+		indicatorGO.transform.position = headTrackingBoundingBox.bounds.center;
 		indicatorSprite = indicatorGO.GetComponent<TwoDeeSprite>();
 		
 		if( indicatorSprite != null )

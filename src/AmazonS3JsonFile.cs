@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Globalization;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -80,7 +81,7 @@ public class AmazonS3JsonFile
 			{
 				// If parsing fails, TryParse sets the out value to DateTime.MinValue, which still
 				// counts as expired.
-				DateTime.TryParse(receiveTime, out remoteReceivedTime);
+				DateTime.TryParse(receiveTime, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out remoteReceivedTime);
 			}
 			
 			ReloadFromServer(forceRemoteUpdate);
@@ -92,9 +93,9 @@ public class AmazonS3JsonFile
 	//--------------------------------------------------------------------------------------------------------
 	public void ReloadFromServer(bool force = false)
 	{
-		// Whole seconds since the last successful download, in local time. The 1970 default makes
+		// Seconds since the last successful download, in local time. The 1970 default makes
 		// this huge, so a first run always qualifies as stale.
-		int secondsSinceUpdate = (int)DateTime.Now.Subtract(remoteReceivedTime).TotalSeconds;
+		double secondsSinceUpdate = DateTime.Now.Subtract(remoteReceivedTime).TotalSeconds;
 		
 		// Fetch when the last download is over a day old (86400 s), when no cached copy could be
 		// read, or when forced.
@@ -270,9 +271,9 @@ public class AmazonS3JsonFile
 			}
 			
 			remoteReceivedTime = DateTime.Now;
-			// Stored with the default culture format; the constructor reads it back with
-			// DateTime.TryParse.
-			PlayerPrefs.SetString("s3ReceiveTime_" + netFileName, remoteReceivedTime.ToString());
+			// Stored in the round-trip format; the constructor reads it back with
+			// DateTime.TryParse in the invariant culture.
+			PlayerPrefs.SetString("s3ReceiveTime_" + netFileName, remoteReceivedTime.ToString("o"));
 			
 			Debug.Log("Saved receive time: " + remoteReceivedTime.ToString());
 			

@@ -196,7 +196,7 @@ public class AnimTile : Tile
 			slot.tile = null;
 		}
 		
-		if (newSlot.tile != null)
+		if (newSlot != null && newSlot.tile != null)
 		{
 			if (newSlot.tile != this)
 			{

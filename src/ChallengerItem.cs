@@ -19,6 +19,7 @@ public class ChallengerItem : MonoBehaviour
 	[System.NonSerialized] public Transform trans;
 	[System.NonSerialized]	public GameObject go;
 	private bool awoken = false;
+	private Texture2D portraitTexture;
 	
 	public void Initialize()
 	{
@@ -39,6 +40,9 @@ public class ChallengerItem : MonoBehaviour
 		checkmark.color.a = complete ? 1: 0;
 		checkmark.Commit();
 		
+		// The previous portrait is freed, so a rebuilt row keeps no texture it no longer shows.
+		if (portraitTexture != null) Destroy(portraitTexture);
+		
 		// An empty path means no profile image, such as when logged out.
 		if (portraitPath == string.Empty)
 		{
@@ -54,7 +58,7 @@ public class ChallengerItem : MonoBehaviour
 
 			byte[] data = File.ReadAllBytes(portraitPath);
 			// The size is a placeholder; LoadImage resizes the texture to the decoded image.
-			Texture2D texture = new Texture2D(0, 0);
+			Texture2D texture = portraitTexture = new Texture2D(0, 0);
 			if (!texture.LoadImage(data))
 			{
 				portrait.enabled = false;

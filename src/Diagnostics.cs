@@ -234,9 +234,9 @@ public class Diagnostics : MonoBehaviour
     private void CalculateFPS()
     {
 		timeleft -= Time.deltaTime;
-		// Time.timeScale/deltaTime scales each sample by game speed; at timeScale 0 every sample
-		// is 0, and a zero deltaTime would divide by zero.
-		accum += Time.timeScale/Time.deltaTime;
+		// Each sample is taken from the unscaled frame time, so a paused game (timeScale 0) does
+		// not divide zero by zero.
+		accum += 1f/Time.unscaledDeltaTime;
 		++frames;
 
 		// Interval ended - store the average and start new interval

@@ -293,6 +293,7 @@ public class Ending : MonoBehaviour {
 			
 			card.sprite.transform.position = Vector3.Lerp(startPos, endPos, p);
 			card.sprite.scale = Vector2.one * Mathf.Lerp(0.8f, 1.4f, p);
+			card.sprite.Commit();
 			
 			timer -= Time.deltaTime;
 			
@@ -493,8 +494,10 @@ public class Ending : MonoBehaviour {
 			yield return null;
 		}
 		
-		if (useCard != prefabCard)
+		if (useCard != prefabCard) {
+			endCards.Remove(useCard);
 			GameObject.Destroy(useCard.gameObject);
+		}
 	}
 	
 	IEnumerator FallCard (Vector3 pos) {
@@ -517,8 +520,10 @@ public class Ending : MonoBehaviour {
 			yield return null;
 		}
 		
-		if (useCard != prefabCard)
+		if (useCard != prefabCard) {
+			endCards.Remove(useCard);
 			GameObject.Destroy(useCard.gameObject);
+		}
 	}
 	
 	Vector3 GetPosition (Vector3 angleInfo, float depth) {

@@ -21,7 +21,7 @@ public class FpsLabel : MonoBehaviour
     // Use this for initialization
     void Awake () 
 	{
-		last = 0f;
+		last = Time.realtimeSinceStartup;
         // Parents the label to the game camera and places it at the top-right viewport corner
         // while keeping its own z.
         this.transform.parent = VoSingleton<GameCamera>.I.transform;

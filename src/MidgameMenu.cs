@@ -53,12 +53,10 @@ public class MidgameMenu : Menu
 		switch (button)
 		{
 		case "Pause":
-			threes.SaveGameForReal();
 			threes.ExitGame(true);
 			threes.ui.mainMenu.Activate(this);
 			break;
 		case "Challenges":
-			threes.SaveGameForReal();
 			threes.RecountScore();
 			// The list reads the board, so it opens before the board is cleared.
 			ChallengeMenu.Load().Activate(this);

@@ -152,6 +152,7 @@ public class NameMenu : Menu
 		if(firstTime)
 		{
 			ShowKeyboard();
+			firstTime = false;
 		}
 	}
 	

@@ -143,8 +143,12 @@ public class SimpleButton : MonoBehaviour
 				}
 			}
 		}
-		// A disabled button drops its pressed state here, which forces a Refresh below.
-		touched = touched && !disabled;
+		// A disabled button drops its pressed state here and refreshes.
+		if (touched && disabled)
+		{
+			touched = false;
+			Refresh();
+		}
 		if (touched != flag)
 		{
 			touched = flag;

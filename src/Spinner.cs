@@ -39,7 +39,7 @@ public class Spinner : MonoBehaviour {
 		float fadeTime = 0.3f;
 		float t = 0;
 		while(t < fadeTime) {
-			t += Time.deltaTime;
+			t += Time.unscaledDeltaTime;
 
 			float p = Mathf.Clamp01(t / fadeTime);
 

@@ -850,7 +850,7 @@ public class Threes : VoSingleton<Threes> {
 		ui.midMenu.HideBar();
 		
 		if (pause) {
-			SaveGame();
+			SaveGameForReal();
 			for (int i = 0; i < gridLength; i ++) {
 				grid[i].Clear(true);
 			}

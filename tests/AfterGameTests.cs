@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Host;
@@ -279,7 +280,7 @@ public class AfterGameTests : EngineTest {
 		VoRemember.CryptoInt("RecordMost1", 9);
 		AddScores(5000);
 		GameCenterData.loggedIn = true;
-		GameCenterData.friendData["f1"] = new GameCenterData.PlayerInfo { name = "Bo" };
+		GameCenterData.friendData["f1"] = new GameCenterData.PlayerInfo { name = "Bo", profileImage = Path.Combine(EngineHost.resourcesRoot, "Atlases", "ThreesAtlasPre_png.bytes") };
 		GameCenterData.challengeData["Score"] = new List<GameCenterData.ChallengeEntry> { new GameCenterData.ChallengeEntry { playerId = "f1", progress = 9000 } };
 		try {
 			Boot.StartGame(false);
@@ -301,17 +302,29 @@ public class AfterGameTests : EngineTest {
 			Assert.Contains("You  192", lines);
 			Assert.Contains("Most 3s  " + board.Count(value => value == 3), lines);
 			Assert.Contains("You  9", lines);
+			Texture portrait = Portrait("Bo");
+			Assert.NotNull(portrait);
 
 			Session.Run("press Back");
 			Assert.False(ChallengeMenu.Load().activated);
 			Assert.Equal(GameState.PLAYING, Threes.state);
 			Assert.True(Threes.I.ui.midMenu.activated);
 			Assert.Equal(board, Session.Board());
+
+			// Opening the list again builds the rows anew; a row's last portrait is freed.
+			Session.Run("press Challenges");
+			Assert.True(portrait == null);
+			Assert.NotNull(Portrait("Bo"));
 		}
 		finally {
 			GameCenterData.loggedIn = false;
 			GameCenterData.friendData.Clear();
 			GameCenterData.challengeData.Clear();
 		}
+	}
+
+	static Texture Portrait(string name) {
+		ChallengerItem row = ChallengeMenu.Load().GetComponentsInChildren<ChallengerItem>().First(item => item.fieldNameLocalizedText.GetComponent<LetterSpacer>().text == name);
+		return row.portrait.enabled ? row.portrait.material.mainTexture : null;
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -295,5 +296,25 @@ public class GameTests : EngineTest {
 		Session.Run("press Play");
 		Assert.Equal(Text(board), BoardText());
 		Assert.Equal(forecast, Session.Forecast());
+	}
+
+	[Fact]
+	public void AButtonDisabledWhileHeldLetsGoWhenTheFingerLeaves() {
+		VoRemember.String("Version", VoRemember.kCurrentVersion);
+		VoRemember.Bool("CompletedTutorial", true);
+		Start();
+		SimpleButton play = Threes.I.ui.mainMenu.GetComponentsInChildren<SimpleButton>().First(button => button.name == "Play");
+		Rect rect = play.touchRect;
+		Vector2 screen = Camera.main.WorldToScreenPoint(play.transform.position + (Vector3)(rect.center - new Vector2(rect.width, rect.height) * 0.5f));
+		EngineHost.TouchDown(screen);
+		EngineHost.Frame();
+		Assert.Same(play, SimpleButton.currentButton);
+		Assert.Equal(play.downTexture, play.sprite.GetTextureName());
+
+		play.disabled = true;
+		EngineHost.TouchMove(screen + new Vector2(0f, 400f));
+		EngineHost.Frame();
+		Assert.Null(SimpleButton.currentButton);
+		Assert.Equal(play.upTexture, play.sprite.GetTextureName());
 	}
 }

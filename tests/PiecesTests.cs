@@ -94,6 +94,7 @@ public class PiecesTests : EngineTest {
 		GameObject board = new GameObject("Board");
 		board.transform.position = new Vector3(1, 0, 0);
 		BoxCollider box = new GameObject("HeadBox").AddComponent<BoxCollider>();
+		box.transform.position = new Vector3(3, 0, 0);
 		box.transform.parent = board.transform;
 		box.center = new Vector3(1, 2, 0);
 		LetterSpacer label = new GameObject("CommitLabel").AddComponent<LetterSpacer>();
@@ -109,7 +110,7 @@ public class PiecesTests : EngineTest {
 		settings.ShowIndicator();
 		GameObject indicator = board.transform.GetChild(1).gameObject;
 		Assert.True(indicator.activeSelf);
-		Assert.Equal(new Vector3(1, 2, 0), indicator.transform.position);
+		Assert.Equal(new Vector3(4, 2, 0), indicator.transform.position);
 		settings.HideIndicator();
 		Assert.False(indicator.activeSelf);
 

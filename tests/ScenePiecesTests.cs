@@ -34,6 +34,8 @@ public class ScenePiecesTests : EngineTest {
 		Assert.True(turns > 10);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<FaceLayout>());
 		Assert.True(VoSingleton<Tutorial>.I != null && Tutorial.IsActive());
+		// The fade runs on unscaled time, so a paused game does not keep it.
+		Time.timeScale = 0f;
 		EngineHost.Seconds(0.35f);
 		Assert.True(spinner == null);
 	}
