@@ -239,14 +239,14 @@ public class LetterSpacer : MonoBehaviour
         forceUpdate = false;
         string parseText = text;
         
-        // Colour tags reset every slot to originalColor before applying ranges, so colours from
-        // earlier text never carry over.
+        // Every slot is reset to originalColor before colour tags apply their ranges, so colours
+        // from earlier text never carry over.
+        for (int i = 0; i < colors.Length; i++)
+        {
+            colors[i] = originalColor;
+        }
         if (parseText.Contains(LetterSpacer.COLOR_START_TAG))
         {
-            for (int i = 0; i < colors.Length; i++)
-            {
-                colors[i] = originalColor;
-            }
             parseText = ParseColorTags(parseText);
         }
         parseText = ParseSpriteTags(parseText);
@@ -573,7 +573,7 @@ public class LetterSpacer : MonoBehaviour
             Color forcedColor = Color.white;
 
             // The hex form takes exactly six digits and one closing bracket; each channel is
-            // divided by 256, so FF gives about 0.996.
+            // divided by 255, so FF gives 1.
             if (parseText.Substring(newIndex, 2) == "0x")
             {
                 newIndex += 2;
@@ -583,7 +583,7 @@ public class LetterSpacer : MonoBehaviour
                 newIndex += 2;
                 float b = System.Convert.ToInt32(parseText.Substring(newIndex, 2), 16);
                 newIndex += 3;
-                forcedColor = new Color(r/256f, g/256f, b/256f, 1);
+                forcedColor = new Color(r/255f, g/255f, b/255f, 1);
 
                 parseText = parseText.Remove(thisIndex, (newIndex-thisIndex));
             }
@@ -608,8 +608,9 @@ public class LetterSpacer : MonoBehaviour
 
             int nextColorIndex = parseText.IndexOf(COLOR_END_TAG);
             
-            // Ranges that start or end past the pool are not applied, and parsing stops there.
-            if (nextColorIndex >= maxCharacters)
+            // Ranges that start or end past the pool, or have no end tag, are not applied, and
+            // parsing stops there.
+            if (nextColorIndex >= maxCharacters || nextColorIndex == -1)
                 break;
             if (thisIndex >= maxCharacters)
                 break;
@@ -698,9 +699,8 @@ public class LetterSpacer : MonoBehaviour
 
             int thisIndex = newIndex;
             newIndex += SPRITE_TAG.Length;
-            // The identifier runs to the first "]" in the whole string, so an earlier bracket cuts
-            // it short.
-            string spriteIdentifier = parseText.Substring(newIndex, parseText.IndexOf("]") - newIndex);
+            // The identifier runs to the first "]" after the tag.
+            string spriteIdentifier = parseText.Substring(newIndex, parseText.IndexOf("]", newIndex) - newIndex);
             string[] splitIdentifier = spriteIdentifier.Split(':');
             newIndex += spriteIdentifier.Length + 1;
 
@@ -835,7 +835,8 @@ public class LetterSpacer : MonoBehaviour
                 System.Array.Resize<int>(ref arabicLineMappings, arabicLineMappings.Length + 1);
                 arabicLineMappings[arabicR] = thisLine;
                 arabicR += 1;
-                totalTextSize += splitString[i].Length;
+                // The newline that ends the hard line takes an index too.
+                totalTextSize += splitString[i].Length + 1;
             }
         }
 
@@ -944,6 +945,7 @@ public class LetterSpacer : MonoBehaviour
         for (int i = 0; i < spritesLength; i++)
         {
             Color tempColor = sprites[i].color;
+            tempColor.a = color.a;
             sprites[i].color = tempColor;
             sprites[i].Commit();
         }

@@ -120,6 +120,8 @@ public class TwoDeeAnimation: MonoBehaviour {
 		attachedAudio = source;
 		attachedSamples = new float[numSamples];
 		Play();
+		// Play does nothing for the animation it played last, so a new sound starts the run here.
+		m_isPlaying = true;
 	}
 	
 	public void GotoP(float p) {
@@ -129,10 +131,9 @@ public class TwoDeeAnimation: MonoBehaviour {
 		else if (animationName != lastAnimation) {
 			startFrame = sprite.GetTextureIndex(animationName + "0001");
 		}
-		// Unlike Play, onFrame here holds the absolute texture index, not an offset from
-		// startFrame.
-		onFrame = startFrame + Mathf.Min((int)(numFrames * p), Mathf.Max(numFrames - 1, 0));
-		sprite.SetTexture(onFrame);
+		// As in Play, onFrame holds the offset from startFrame, which GetP reads.
+		onFrame = Mathf.Min((int)(numFrames * p), Mathf.Max(numFrames - 1, 0));
+		sprite.SetTexture(startFrame + onFrame);
 		m_isPlaying = false;
 	}
 

@@ -107,6 +107,7 @@ public class TwoDeeManager {
 				// unpaletted image is loaded instead.
 				imageName = imageName.Insert(imageName.IndexOf("_png"), usingPalette);
 			}
+			string askedName = imageName;
 			if (singleImageMat.ContainsKey(imageName)) {
 				Material useSINgleMat = singleImageMat[imageName];
 				if (useSINgleMat != null) {
@@ -130,9 +131,10 @@ public class TwoDeeManager {
 			mat = new Material(baseMaterials[0]);
 			mat.mainTexture = atlasTexture;
 			mat.name = imageName;
-			// Cached under the name actually loaded, so a palette fallback is stored under the
-			// plain name.
+			// Cached under the name actually loaded and under the name asked for, so a palette
+			// fallback is found again without loading it anew.
 			singleImageMat[imageName] = mat;
+			singleImageMat[askedName] = mat;
 			return mat;
 		}
 		string atlasKey = "Atlases/" + TwoDee.AtlasNames[atlas] + TwoDee.ScaleSuffixes[usingScale];
@@ -205,8 +207,7 @@ public class TwoDeeManager {
 		}
 		drawnGizmos = true;
 		if (screens != null) {
-			int numCameras = Camera.allCameras.Length;
-			for (int i = 0; i < numCameras; i++) {
+			for (int i = 0; i < screens.Length; i++) {
 				screens[i].OnDrawGizmos();
 			}
 		}

@@ -18,6 +18,7 @@ public class TwoDeeSpriteBounds : MonoBehaviour
 	
 	private Transform trans;
 	private Rect oldBounds;
+	private Vector3 oldPosition;
 	
 	private Vector3[] points = new Vector3[4];
 	
@@ -59,9 +60,8 @@ public class TwoDeeSpriteBounds : MonoBehaviour
 		
 		foreach (TwoDeeSprite spr in sprites)
 		{
-			// A null entry empties the whole list, so no sprite receives bounds until the list is
-			// set again.
-			if (spr == null) { sprites = new TwoDeeSprite[0]; break; }
+			// A null entry is passed over; the other sprites still receive bounds.
+			if (spr == null) continue;
 			
 			spr.hasBounds = true;
 			spr.bounds = this;
@@ -74,11 +74,12 @@ public class TwoDeeSpriteBounds : MonoBehaviour
 			spr.boundPoints[3] = points[3];
 		}
 		
-		// Compares only the scaled rect, not the transform position; sprites check their own
-		// transform.
-		hasChanged = oldBounds != newBounds;
+		// Compares the scaled rect and the position, so sprites are clipped again when either
+		// changes.
+		hasChanged = oldBounds != newBounds || oldPosition != trans.position;
 		
 		oldBounds = newBounds;
+		oldPosition = trans.position;
 	}
 	//------------------------------------------------------
 	

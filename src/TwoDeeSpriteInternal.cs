@@ -315,7 +315,7 @@ public class TwoDeeSpriteInternal : MonoBehaviour
 				// Distance to the parent, turned by this sprite's z rotation, then scaled; the
 				// offset is the difference so the quad shrinks or grows toward the parent's
 				// position.
-				vector2.y = Mathf.Sin(num) * vector.x + Mathf.Cos(num) * vector.y;
+				vector2.y = -Mathf.Sin(num) * vector.x + Mathf.Cos(num) * vector.y;
 				Vector2 vector3 = vector2;
 				vector3[0] *= m_parentScale[0];
 				vector3[1] *= m_parentScale[1];

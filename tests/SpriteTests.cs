@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -65,6 +66,12 @@ public class SpriteTests : LookTest {
 		EngineHost.Frame();
 		// 10 x 10 pupil, twice its size and twice as far from the parent's centre.
 		AssertQuad(child, 0, -10, 20, 10);
+
+		// Turned a quarter, it lies as far out along its own axes.
+		child.transform.rotation = Quaternion.AngleAxis(90, Vector3.forward);
+		parent.Commit();
+		EngineHost.Frame();
+		AssertQuad(child, -10, -20, 10, 0);
 	}
 
 	[Fact]
@@ -84,6 +91,23 @@ public class SpriteTests : LookTest {
 		Assert.Equal("Atlases/ThreesAtlasPre", AtlasOf(card));
 	}
 
+	[Fact]
+	public void APaletteWithoutItsOwnSingleImageKeepsUsingThePlainOne() {
+		string file = Path.Combine(EngineHost.resourcesRoot, "SingleImages", "Portrait_png" + TwoDee.ScaleSuffixes[TwoDeeManager.usingScale] + ".bytes");
+		Directory.CreateDirectory(Path.GetDirectoryName(file));
+		File.Copy(Path.Combine(EngineHost.resourcesRoot, "Atlases", "ThreesAtlasPre_png.bytes"), file, true);
+		try {
+			Sprite("threes_rankA");
+			TwoDeeManager.SetPalette("Night");
+			Material plain = TwoDeeManager.GetMaterial(0, 0, true, "Portrait_png");
+			Assert.Equal("Portrait_png", plain.name);
+			Assert.Same(plain, TwoDeeManager.GetMaterial(0, 0, true, "Portrait_png"));
+		}
+		finally {
+			File.Delete(file);
+		}
+	}
+
 	// The threes_rankA quad at (100, 50) spans x 60..140 and y -4..104; the bounds object sits at the origin.
 	[Theory]
 	[InlineData(0, -50, 200, 200, 6)]	// no crossing, all inside
@@ -94,7 +118,8 @@ public class SpriteTests : LookTest {
 		TwoDeeSprite sprite = Sprite("threes_rankA", 100, 50);
 		TwoDeeSpriteBounds bounds = new GameObject("Bounds", typeof(TwoDeeSpriteBounds)).GetComponent<TwoDeeSpriteBounds>();
 		bounds.bounds = new Rect(x, y, w, h);
-		bounds.sprites = new[] { sprite };
+		// An unassigned entry is passed over.
+		bounds.sprites = new[] { null, sprite };
 		EngineHost.Frames(2);
 
 		Mesh mesh = MeshOf(sprite);
@@ -156,5 +181,31 @@ public class SpriteTests : LookTest {
 		anim.GotoP(0.5f);
 		Assert.Equal("4", after(16));
 		Assert.False(anim.isPlaying);
+	}
+
+	// A sound drives the mouth each time one is attached: a silent one holds the first frame, a loud one after it the last.
+	[Fact]
+	public void AnimationFollowsEachAttachedSound() {
+		TwoDeeAnimation anim = Inactive<TwoDeeAnimation>("Face", typeof(TwoDeeSprite));
+		anim.animationName = "ani_rank4_noise";
+		anim.numFrames = 5;
+		anim.playOnAwake = false;
+		anim.gameObject.SetActive(true);
+		byte[] wav = File.ReadAllBytes(Path.Combine(EngineHost.resourcesRoot, "Voices", "0024_greeting_1.wav"));
+		for (int i = 44; i < wav.Length; i++) {
+			wav[i] = (byte)(i % 2 == 0 ? 28 : 228);
+		}
+		AudioClip silent = AudioClip.Create("silent", 4410, 1, 44100, false);
+		AudioClip loud = AudioClip.FromWav("loud", wav);
+		foreach (AudioClip clip in new[] { silent, loud }) {
+			AudioSource source = new GameObject("Voice").AddComponent<AudioSource>();
+			source.clip = clip;
+			source.Play();
+			anim.AttachAudio(source);
+			EngineHost.Frames(2);
+			Assert.Equal(clip == loud ? "ani_rank4_noise0005" : "ani_rank4_noise0001", anim.GetSprite().GetTextureName());
+			EngineHost.Seconds(clip.length + 0.1f);
+			Assert.False(anim.playingSound);
+		}
 	}
 }

@@ -68,8 +68,13 @@ public class TextTests : LookTest {
 		LetterSpacer label = Shown("[color=TEXT_SCORE]AB[/color]C[color=0xFF8000]D[/color]E");
 		Assert.Equal("ABCDE", Letters(label));
 		Color score = PaletteColors.GetColor(ThreesColor.TEXT_SCORE);
-		Color[] expected = { score, score, Color.white, new Color(255 / 256f, 128 / 256f, 0, 1), Color.white };
+		Color[] expected = { score, score, Color.white, new Color(1, 128 / 255f, 0, 1), Color.white };
 		Assert.Equal(expected, label.tmesh.Take(5).Select(t => t.color).ToArray());
+		// Plain text after coloured text takes the label's own colour throughout.
+		LetterSpacer plain = Shown("[color=TEXT_SCORE]AB[/color]C");
+		plain.text = "ABC";
+		EngineHost.Frame();
+		Assert.All(plain.tmesh.Take(3), t => Assert.Equal(Color.white, t.color));
 
 		label.SetAlpha(0.5f);
 		Assert.All(label.tmesh.Take(5), t => Assert.Equal(0.5f, t.color.a));
@@ -100,6 +105,11 @@ public class TextTests : LookTest {
 		Assert.Equal(-0.2f, label.letterSpacing);
 		Assert.True(label.ttrans[0].localPosition.x < label.ttrans[1].localPosition.x);
 		Assert.True(label.ttrans[1].localPosition.x < label.ttrans[2].localPosition.x);
+
+		// Wrapped after two hard lines: the word after the wrap goes on the line above the one before it.
+		LetterSpacer wrapped = Shown("\u0645\n\u0645\n\u0645 \u0645\u0645\u0645", l => { l.language = Language.Arabic; l.wrap = true; l.maxWidth = 16; l.spaceSize = 4; });
+		Assert.Equal(-30, wrapped.ttrans[4].localPosition.y);
+		Assert.Equal(-20, wrapped.ttrans[8].localPosition.y);
 	}
 
 	[Fact]
