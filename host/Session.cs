@@ -156,11 +156,17 @@ namespace Host {
 			if (button == null || Camera.main == null) {
 				return "no active button named " + name;
 			}
+			Tap(ButtonPoint(button));
+			return null;
+		}
+
+		/// <summary>
+		/// The screen point (Unity's pixels) of the middle of a button's touch area.
+		/// </summary>
+		public static Vector2 ButtonPoint(SimpleButton button) {
 			Rect rect = button.touchRect;
 			Vector3 world = button.transform.position + (Vector3)(rect.center - new Vector2(rect.width, rect.height) * 0.5f);
-			Vector3 screen = Camera.main.WorldToScreenPoint(world);
-			Tap(new Vector2(screen.x, screen.y));
-			return null;
+			return Camera.main.WorldToScreenPoint(world);
 		}
 
 		static SimpleButton FindButton(string name) {

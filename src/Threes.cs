@@ -850,7 +850,7 @@ public class Threes : VoSingleton<Threes> {
 		ui.midMenu.HideBar();
 		
 		if (pause) {
-			SaveGameForReal();
+			SaveGame();
 			for (int i = 0; i < gridLength; i ++) {
 				grid[i].Clear(true);
 			}
@@ -1433,7 +1433,7 @@ public class Threes : VoSingleton<Threes> {
 		previewY = 0f;
 		StartCoroutine(DelayMove(0.1f));
 		
-		// Every tenth move writes to storage immediately. Other moves only set desireToSave.
+		// Every tenth move writes to storage immediately; pausing and quitting save the others.
 		if (numMoves % 10 == 0) {
 			SaveGameForReal();
 		}
@@ -2321,7 +2321,7 @@ public class Threes : VoSingleton<Threes> {
 	}
 	
 	private void SaveGame() {
-		desireToSave = true;
+		SaveGameForReal();
 	}
 	
 	/// <summary>

@@ -44,6 +44,15 @@ public abstract class EngineTest : IDisposable {
 		EngineHost.Reset();
 	}
 
+	// A voice file whose samples swing wide, so a mouth following it opens all the way.
+	protected static AudioClip LoudClip() {
+		byte[] wav = File.ReadAllBytes(Path.Combine(EngineHost.resourcesRoot, "Voices", "0024_greeting_1.wav"));
+		for (int i = 44; i < wav.Length; i++) {
+			wav[i] = (byte)(i % 2 == 0 ? 28 : 228);
+		}
+		return AudioClip.FromWav("loud", wav);
+	}
+
 	public void Dispose() {
 		File.Delete(prefsFile);
 	}

@@ -304,8 +304,7 @@ public class GameTests : EngineTest {
 		VoRemember.Bool("CompletedTutorial", true);
 		Start();
 		SimpleButton play = Threes.I.ui.mainMenu.GetComponentsInChildren<SimpleButton>().First(button => button.name == "Play");
-		Rect rect = play.touchRect;
-		Vector2 screen = Camera.main.WorldToScreenPoint(play.transform.position + (Vector3)(rect.center - new Vector2(rect.width, rect.height) * 0.5f));
+		Vector2 screen = Session.ButtonPoint(play);
 		EngineHost.TouchDown(screen);
 		EngineHost.Frame();
 		Assert.Same(play, SimpleButton.currentButton);

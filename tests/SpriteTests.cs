@@ -191,12 +191,8 @@ public class SpriteTests : LookTest {
 		anim.numFrames = 5;
 		anim.playOnAwake = false;
 		anim.gameObject.SetActive(true);
-		byte[] wav = File.ReadAllBytes(Path.Combine(EngineHost.resourcesRoot, "Voices", "0024_greeting_1.wav"));
-		for (int i = 44; i < wav.Length; i++) {
-			wav[i] = (byte)(i % 2 == 0 ? 28 : 228);
-		}
 		AudioClip silent = AudioClip.Create("silent", 4410, 1, 44100, false);
-		AudioClip loud = AudioClip.FromWav("loud", wav);
+		AudioClip loud = LoudClip();
 		foreach (AudioClip clip in new[] { silent, loud }) {
 			AudioSource source = new GameObject("Voice").AddComponent<AudioSource>();
 			source.clip = clip;
