@@ -439,8 +439,8 @@ public class Threes : VoSingleton<Threes> {
 			
 			// With the boost on and a best rank above 4, a corner card of the best value divided
 			// by 8, three ranks lower, is placed first. It counts toward the starting cards.
-			int numLand = Mathf.Min(GetLeaderboard().GetHighRank(),13);
-			if (boostCorner && numLand > 4) {
+			int bestRank = Mathf.Min(GetLeaderboard().GetHighRank(),13);
+			if (boostCorner && bestRank > 4) {
 				int spawnAt = 0;
 				switch (boostSlot) {
 				case 0: spawnAt = OneDeeMax(0,3); break;
@@ -449,7 +449,7 @@ public class Threes : VoSingleton<Threes> {
 				case 3: spawnAt = OneDeeMax(0,0); break;
 				}
 				grid[spawnAt].type = SlotType.NUMBER;
-				grid[spawnAt].value = GetValue(numLand)/8;
+				grid[spawnAt].value = GetValue(bestRank)/8;
 				
 				Tile tile = SpawnTile();
 				tile.SetSlot(grid[spawnAt],0,SlotType.EMPTY);
@@ -603,7 +603,7 @@ public class Threes : VoSingleton<Threes> {
 			
 			
 			Color highColor = PaletteSwapper.GetCurrentPalette() != PaletteType.Night ? PaletteColors.GetColor(ThreesColor.COLOR_TWO) : PaletteColors.GetColor(ThreesColor.COLOR_GOLD);
-			Color lowColor = PaletteSwapper.GetCurrentPalette() == default(PaletteType) ? PaletteColors.GetColor(ThreesColor.COLOR_GOLD) : Color.white;
+			Color lowColor = PaletteSwapper.GetCurrentPalette() == PaletteType.Normal ? PaletteColors.GetColor(ThreesColor.COLOR_GOLD) : Color.white;
 			stamps[i].Go(slots[i].sprite.position - Vector3.forward*100f,rank, tile.isGold ? highColor : lowColor);
 			
 			score += raiseScore;
@@ -670,16 +670,16 @@ public class Threes : VoSingleton<Threes> {
 		// most-of-a-rank record of at least 2 was set.
 		mostRecords = new int[kMaxSupportedTiles+1];
 		for (int i = 1; i <= kMaxSupportedTiles; i ++) {
-			int num = CountRanks(i);
-			if (num > VoRemember.CryptoInt("RecordMost"+i)) {
-				if (num > 1) {
-					mostRecords[i] = num;
+			int rankCount = CountRanks(i);
+			if (rankCount > VoRemember.CryptoInt("RecordMost"+i)) {
+				if (rankCount > 1) {
+					mostRecords[i] = rankCount;
 					numRecords ++;
 				}
-				VoRemember.CryptoInt("RecordMost"+i,num);
+				VoRemember.CryptoInt("RecordMost"+i,rankCount);
 				// Having eight or more of one low rank, up to rank 6, earns that rank's lock
 				// achievement.
-				if (i <= 6 && num >= 8) {
+				if (i <= 6 && rankCount >= 8) {
 					string key = "Lock"+GetValue(i);
 					
 					if (BuildManager.type == BuildType.ANDROID || BuildManager.type == BuildType.IOS) {
@@ -692,12 +692,12 @@ public class Threes : VoSingleton<Threes> {
 				mostRecords[i] = 0;
 			}
 			
-			if ((BuildManager.type == BuildType.ANDROID || BuildManager.type == BuildType.IOS) && GooglePlayData.I.IsLoggedIn() && num > 0) {
-				GooglePlayData.I.EarnScore(num,"MostRank"+i, true);
-				GooglePlayData.I.ReportScore(num,"MostRank"+i);
+			if ((BuildManager.type == BuildType.ANDROID || BuildManager.type == BuildType.IOS) && GooglePlayData.I.IsLoggedIn() && rankCount > 0) {
+				GooglePlayData.I.EarnScore(rankCount,"MostRank"+i, true);
+				GooglePlayData.I.ReportScore(rankCount,"MostRank"+i);
 			} else if (BuildManager.type == BuildType.AMAZON) {
-				if (GameCircleData.I.IsLoggedIn() && num > 0) {
-					GameCircleData.I.EarnScore(num,"MostRank"+i, true);
+				if (GameCircleData.I.IsLoggedIn() && rankCount > 0) {
+					GameCircleData.I.EarnScore(rankCount,"MostRank"+i, true);
 				}
 			}
 		}
@@ -922,8 +922,8 @@ public class Threes : VoSingleton<Threes> {
 		
 	}
 	
-	public void AllowPause(bool flag) {
-		if (flag) {
+	public void AllowPause(bool allow) {
+		if (allow) {
 			ui.midMenu.Activate(null);
 		} else {
 			ui.midMenu.HideBar();
@@ -1485,8 +1485,8 @@ public class Threes : VoSingleton<Threes> {
 					// spawns rank 4 to 6, so 24 to 96.
 					if (number > 3) {
 						int rank = GetRank(number);
-						int someRank = Mathf.Max(2,rank-settings.kSpecialDemotion+1);
-						number = GetValue(UnityEngine.Random.Range(someRank,rank+1));
+						int minRank = Mathf.Max(2,rank-settings.kSpecialDemotion+1);
+						number = GetValue(UnityEngine.Random.Range(minRank,rank+1));
 					}
 					eSlot.type = SlotType.NUMBER;
 					eSlot.value = SPAWNHACK > 0 ? GetValue(SPAWNHACK) : number;
@@ -1530,8 +1530,8 @@ public class Threes : VoSingleton<Threes> {
 		// Only the lowest rank with eight or more cards gets the lock banner, because of the
 		// break. Its cards turn gold and all others do not.
 		for (int i = 1; i <= 6; i ++) {
-			int num = CountRanks(i);
-			if (num >= 8) {
+			int count = CountRanks(i);
+			if (count >= 8) {
 				for (int j = 0; j < gridLength; j ++) {
 					// Assumes every slot has a tile. An empty slot would throw here.
 					grid[j].tile.rank = GetRank(grid[j].value);
@@ -1779,14 +1779,14 @@ public class Threes : VoSingleton<Threes> {
 	/// disabled. The return value is that highest value, or 0 if none exist.
 	/// </summary>
 	public int FindGold() {
-		int num = 0;
+		int highestValue = 0;
 		for (int i = 0; i < gridLength; i ++) {
 			Slot slot = grid[i];
 			
 			// The value check repeats the IsThree condition, so only cards of at least 3 compete
 			// for gold.
 			if (slot.IsThree() && slot.value >= 3) {
-				num = Mathf.Max(num,slot.value);
+				highestValue = Mathf.Max(highestValue,slot.value);
 			}
 		}
 		for (int i = 0; i < gridLength; i ++) {
@@ -1794,10 +1794,10 @@ public class Threes : VoSingleton<Threes> {
 			slot.gold = slot.IsThree() && slot.value >= 3;
 			
 			if(slot.gold)
-				slot.tile.MakeGold(slot.value == num && !disableGold, false);
+				slot.tile.MakeGold(slot.value == highestValue && !disableGold, false);
 		}
 		
-		return num;
+		return highestValue;
 	}
 	
 	public int GetHighestRank() {
@@ -1820,12 +1820,12 @@ public class Threes : VoSingleton<Threes> {
 		rigPreview = -1;
 	}
 	
-	public void DisableCenter(bool flag) {
-		disableCenter = flag;
+	public void DisableCenter(bool disable) {
+		disableCenter = disable;
 		for (int x = 0; x < gridSize; x ++) {
 			for (int y = 1; y < gridSize-1; y ++) {
 				TwoDeeSprite sprite = GetSlot(x,y).twodee;
-				sprite.color = flag ? Color.clear : Color.white;
+				sprite.color = disable ? Color.clear : Color.white;
 				sprite.Commit();
 			}
 		}
@@ -1835,10 +1835,10 @@ public class Threes : VoSingleton<Threes> {
 		score += amnt;
 	}
 	
-	private void ShowGrid(bool flag) {
+	private void ShowGrid(bool show) {
 		for (int i = 0; i < gridLength; i ++) {
 			Slot slot = grid[i];
-			slot.sprite.gameObject.SetActive(flag);
+			slot.sprite.gameObject.SetActive(show);
 		}
 	}
 	
@@ -2312,9 +2312,9 @@ public class Threes : VoSingleton<Threes> {
 	}
 	
 	/// <summary>
-	/// Always writes false, whatever flag is.
+	/// Always writes false, whatever inProgress is.
 	/// </summary>
-	public static void SetInProgress(bool flag) {
+	public static void SetInProgress(bool inProgress) {
 		VoRemember.onlyLocalSave = true;
 		VoRemember.Bool("InProgress",false);
 		VoRemember.onlyLocalSave = false;
@@ -2492,29 +2492,29 @@ public class Threes : VoSingleton<Threes> {
 	}
 	
 	public int CountRanks(int rank) {
-		int num = 0;
+		int count = 0;
 		for (int i = 0; i < gridLength; i ++) {
 			Slot slot = grid[i];
 			if (slot.value == 0) {
 				continue;
 			}
 			if (GetRank(slot.value) == rank) {
-				num ++;
+				count ++;
 			}
 		}
-		return num;
+		return count;
 	}
 	
 	public int CountTiles() {
-		int num = 0;
+		int count = 0;
 		for (int i = 0; i < gridLength; i ++) {
 			Slot slot = grid[i];
 			if (slot.value == 0) {
 				continue;
 			}
-			num ++;
+			count ++;
 		}
-		return num;
+		return count;
 	}
 	
 	public Slot[] GetSlotsWithRank(int rank) {
@@ -2548,9 +2548,9 @@ public class Threes : VoSingleton<Threes> {
 			return null;
 		}
 		while (true) {
-			Slot value = grid[UnityEngine.Random.Range(0,gridLength)];
-			if (value.value >= 3) {
-				return value;
+			Slot slot = grid[UnityEngine.Random.Range(0,gridLength)];
+			if (slot.value >= 3) {
+				return slot;
 			}
 		}
 	}
