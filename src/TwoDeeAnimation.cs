@@ -67,7 +67,7 @@ public class TwoDeeAnimation: MonoBehaviour {
 			else {
 				// Audio time over clip length; 1.0 or more means the clip has finished even if the
 				// source still reports playing.
-				float elapsed = (float)attachedAudio.time / (float)attachedAudio.clip.length;
+				float elapsed = attachedAudio.time / attachedAudio.clip.length;
 				if (elapsed >= 1.0f) {
 					playingSound = false;
 					m_isPlaying = false;

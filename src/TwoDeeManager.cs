@@ -109,9 +109,9 @@ public class TwoDeeManager {
 			}
 			string askedName = imageName;
 			if (singleImageMat.ContainsKey(imageName)) {
-				Material useSINgleMat = singleImageMat[imageName];
-				if (useSINgleMat != null) {
-					return useSINgleMat;
+				Material cachedMat = singleImageMat[imageName];
+				if (cachedMat != null) {
+					return cachedMat;
 				}
 			}
 			string singleImgKey = "SingleImages/" + imageName + TwoDee.ScaleSuffixes[usingScale];

@@ -136,7 +136,7 @@ public class TwoDeeSpriteInternal : MonoBehaviour
 		}
 		if (trans == null)
 		{
-			trans = base.transform;
+			trans = transform;
 		}
 		if (m_rend == null)
 		{
@@ -242,11 +242,11 @@ public class TwoDeeSpriteInternal : MonoBehaviour
 			Awake();
 		}
 		// A fresh build keeps the existing shared mesh, which may be shared with another sprite.
-		if (!fresh && (bool)m_meshF.sharedMesh)
+		if (!fresh && m_meshF.sharedMesh)
 		{
 			UnityEngine.Object.DestroyImmediate(m_meshF.sharedMesh);
 		}
-		if ((bool)m_meshA)
+		if (m_meshA)
 		{
 			UnityEngine.Object.DestroyImmediate(m_meshA);
 		}
@@ -300,7 +300,7 @@ public class TwoDeeSpriteInternal : MonoBehaviour
 	public void HandleParents(bool dirty)
 	{
 		isDirtyParent = false;
-		if ((bool)m_parent)
+		if (m_parent)
 		{
 			if (dirty || m_parent.isDirtyParent)
 			{
@@ -308,18 +308,18 @@ public class TwoDeeSpriteInternal : MonoBehaviour
 				// gives 1.
 				m_parentScale[0] = m_parent.parentScale[0] * m_parent.scale[0];
 				m_parentScale[1] = m_parent.parentScale[1] * m_parent.scale[1];
-				Vector2 vector = m_parent.trans.position - trans.position;
-				Vector2 vector2 = Vector2.zero;
-				float num = trans.rotation.eulerAngles.z * Mathf.Deg2Rad;
-				vector2.x = Mathf.Cos(num) * vector.x + Mathf.Sin(num) * vector.y;
+				Vector2 toParent = m_parent.trans.position - trans.position;
+				Vector2 rotated = Vector2.zero;
+				float angle = trans.rotation.eulerAngles.z * Mathf.Deg2Rad;
+				rotated.x = Mathf.Cos(angle) * toParent.x + Mathf.Sin(angle) * toParent.y;
 				// Distance to the parent, turned by this sprite's z rotation, then scaled; the
 				// offset is the difference so the quad shrinks or grows toward the parent's
 				// position.
-				vector2.y = -Mathf.Sin(num) * vector.x + Mathf.Cos(num) * vector.y;
-				Vector2 vector3 = vector2;
-				vector3[0] *= m_parentScale[0];
-				vector3[1] *= m_parentScale[1];
-				m_parentOffset = vector2 - vector3;
+				rotated.y = -Mathf.Sin(angle) * toParent.x + Mathf.Cos(angle) * toParent.y;
+				Vector2 scaled = rotated;
+				scaled[0] *= m_parentScale[0];
+				scaled[1] *= m_parentScale[1];
+				m_parentOffset = rotated - scaled;
 				isDirtyParent = true;
 			}
 		}
@@ -332,11 +332,10 @@ public class TwoDeeSpriteInternal : MonoBehaviour
 
 	private void UpdateChildren(Transform t)
 	{
-		TwoDeeSprite[] array = children;
-		foreach (TwoDeeSprite twoDeeSprite in array)
+		foreach (TwoDeeSprite child in children)
 		{
-			twoDeeSprite.parent = (TwoDeeSprite)this;
-			twoDeeSprite.Commit();
+			child.parent = (TwoDeeSprite)this;
+			child.Commit();
 		}
 	}
 
@@ -390,21 +389,21 @@ public class TwoDeeSpriteInternal : MonoBehaviour
 			rect.x = 0f;
 			rect.y = 0f;
 		}
-		// -1, 0 or 1 shifts the quad so an edge or the centre sits on the pivot, for enum value 0
+		// -1, 0 or 1 shifts the quad so an edge or the centre sits on the pivot, for NEGATIVE
 		// versus any other non-centre value.
-		float num = ((alignX != TwoDeeAlign.CENTER) ? ((int)alignX == 0) ? (-1) : 1 : 0);
-		float num2 = ((alignY != TwoDeeAlign.CENTER) ? ((int)alignY == 0) ? (-1) : 1 : 0);
+		float alignOffsetX = (alignX != TwoDeeAlign.CENTER) ? (alignX == TwoDeeAlign.NEGATIVE ? -1 : 1) : 0;
+		float alignOffsetY = (alignY != TwoDeeAlign.CENTER) ? (alignY == TwoDeeAlign.NEGATIVE ? -1 : 1) : 0;
 		// Half-extent per pixel, e.g. density 100 and a 200 px wide region give half-width 1 at
 		// scale 1.
-		float num3 = 1f / (2f * TwoDeeManager.GetScaleDensity());
-		float num4 = rect.width * num3 * scale[0] * parentScale[0];
-		float num5 = rect.height * num3 * scale[1] * parentScale[1];
+		float halfUnitsPerPixel = 1f / (2f * TwoDeeManager.GetScaleDensity());
+		float halfWidth = rect.width * halfUnitsPerPixel * scale[0] * parentScale[0];
+		float halfHeight = rect.height * halfUnitsPerPixel * scale[1] * parentScale[1];
 		Vector3[] vertices = new Vector3[4]
 		{
-			VoHelp.Vec3(num4 + num4 * num, 0f - num5 + num5 * num2, 0f) + parentOffset,
-			VoHelp.Vec3(0f - num4 + num4 * num, 0f - num5 + num5 * num2, 0f) + parentOffset,
-			VoHelp.Vec3(0f - num4 + num4 * num, num5 + num5 * num2, 0f) + parentOffset,
-			VoHelp.Vec3(num4 + num4 * num, num5 + num5 * num2, 0f) + parentOffset
+			VoHelp.Vec3(halfWidth + halfWidth * alignOffsetX, -halfHeight + halfHeight * alignOffsetY, 0f) + parentOffset,
+			VoHelp.Vec3(-halfWidth + halfWidth * alignOffsetX, -halfHeight + halfHeight * alignOffsetY, 0f) + parentOffset,
+			VoHelp.Vec3(-halfWidth + halfWidth * alignOffsetX, halfHeight + halfHeight * alignOffsetY, 0f) + parentOffset,
+			VoHelp.Vec3(halfWidth + halfWidth * alignOffsetX, halfHeight + halfHeight * alignOffsetY, 0f) + parentOffset
 		};
 		int[] tris = new int[6] { 0, 1, 3, 1, 2, 3 };
 		Color32[] colors = new Color32[4]
@@ -414,24 +413,24 @@ public class TwoDeeSpriteInternal : MonoBehaviour
 			color,
 			color
 		};
-		float num6 = 0f;
-		float num7 = 0f;
+		float halfTexelU = 0f;
+		float halfTexelV = 0f;
 		// Half-texel shift applied outside OpenGL; y is negative because atlas rects count from
 		// the top.
 		if (!TwoDeeManager.isOpenGL)
 		{
-			num6 = 0.5f / atlasSize.x;
-			num7 = -0.5f / atlasSize.y;
+			halfTexelU = 0.5f / atlasSize.x;
+			halfTexelV = -0.5f / atlasSize.y;
 		}
 		// Atlas y runs down and UVs run up, so y is flipped: a 10 px tall region at y 0 in a 100
 		// px atlas gives v 0.9 to 1.
-		Rect rect2 = ((!m_singleImageValid) ? new Rect(rect.x / atlasSize.x + num6, (atlasSize.y - rect.y - rect.height) / atlasSize.y + num7, rect.width / atlasSize.x, rect.height / atlasSize.y) : new Rect(0f, 0f, 1f, 1f));
+		Rect uvRect = m_singleImageValid ? new Rect(0f, 0f, 1f, 1f) : new Rect(rect.x / atlasSize.x + halfTexelU, (atlasSize.y - rect.y - rect.height) / atlasSize.y + halfTexelV, rect.width / atlasSize.x, rect.height / atlasSize.y);
 		Vector2[] uv = new Vector2[4]
 		{
-			VoHelp.Vec2(rect2.xMax, rect2.yMin),
-			VoHelp.Vec2(rect2.xMin, rect2.yMin),
-			VoHelp.Vec2(rect2.xMin, rect2.yMax),
-			VoHelp.Vec2(rect2.xMax, rect2.yMax)
+			VoHelp.Vec2(uvRect.xMax, uvRect.yMin),
+			VoHelp.Vec2(uvRect.xMin, uvRect.yMin),
+			VoHelp.Vec2(uvRect.xMin, uvRect.yMax),
+			VoHelp.Vec2(uvRect.xMax, uvRect.yMax)
 		};
 		m_savedMeshData = new MeshData();
 		m_savedMeshData.vertices = vertices;
@@ -469,7 +468,7 @@ public class TwoDeeSpriteInternal : MonoBehaviour
 			}
 			// Only in the editor, and only when the object itself is inactive, are the mesh and
 			// material released.
-			if (!base.gameObject.activeInHierarchy)
+			if (!gameObject.activeInHierarchy)
 			{
 				ClearAll();
 			}
@@ -479,9 +478,9 @@ public class TwoDeeSpriteInternal : MonoBehaviour
 	public void SaveStringValues()
 	{
 		m_saveAtlas = Enum.GetNames(typeof(TwoDee.Atlas))[m_atlas];
-		string[] array = Enum.GetNames(TwoDee.AtlasRef[m_atlas]);
+		string[] textureNames = Enum.GetNames(TwoDee.AtlasRef[m_atlas]);
 		// Clamped so an out-of-range index still saves a valid name.
-		m_saveTexture = array[Mathf.Clamp(m_texture, 0, array.Length - 1)];
+		m_saveTexture = textureNames[Mathf.Clamp(m_texture, 0, textureNames.Length - 1)];
 	}
 
 	public void LoadStringValues()
@@ -501,10 +500,10 @@ public class TwoDeeSpriteInternal : MonoBehaviour
 		}
 		// Indices are recovered from names so enum reordering doesn't shift the chosen atlas or
 		// texture.
-		string[] names2 = Enum.GetNames(TwoDee.AtlasRef[m_atlas]);
-		for (int j = 0; j < names2.Length; j++)
+		string[] textureNames = Enum.GetNames(TwoDee.AtlasRef[m_atlas]);
+		for (int j = 0; j < textureNames.Length; j++)
 		{
-			if (names2[j] == m_saveTexture)
+			if (textureNames[j] == m_saveTexture)
 			{
 				m_texture = j;
 				break;
@@ -532,10 +531,10 @@ public class TwoDeeSpriteInternal : MonoBehaviour
 
 	public int GetTextureIndex(string texture)
 	{
-		string[] array = Enum.GetNames(TwoDee.AtlasRef[m_atlas]);
-		for (int i = 0; i < array.Length; i++)
+		string[] textureNames = Enum.GetNames(TwoDee.AtlasRef[m_atlas]);
+		for (int i = 0; i < textureNames.Length; i++)
 		{
-			if (array[i] == texture)
+			if (textureNames[i] == texture)
 			{
 				return i;
 			}
@@ -554,8 +553,8 @@ public class TwoDeeSpriteInternal : MonoBehaviour
 
 	public string GetTextureName()
 	{
-		string[] array = Enum.GetNames(TwoDee.AtlasRef[m_atlas]);
-		return array[Mathf.Clamp(m_texture, 0, array.Length - 1)];
+		string[] textureNames = Enum.GetNames(TwoDee.AtlasRef[m_atlas]);
+		return textureNames[Mathf.Clamp(m_texture, 0, textureNames.Length - 1)];
 	}
 
 	public static int GetTextureIndex(string texture, string atlas)
@@ -565,10 +564,10 @@ public class TwoDeeSpriteInternal : MonoBehaviour
 
 	public static int GetTextureIndex(string texture, int atlas)
 	{
-		string[] array = Enum.GetNames(TwoDee.AtlasRef[atlas]);
-		for (int i = 0; i < array.Length; i++)
+		string[] textureNames = Enum.GetNames(TwoDee.AtlasRef[atlas]);
+		for (int i = 0; i < textureNames.Length; i++)
 		{
-			if (array[i] == texture)
+			if (textureNames[i] == texture)
 			{
 				return i;
 			}
@@ -622,17 +621,17 @@ public class TwoDeeSpriteInternal : MonoBehaviour
 		usePalette = true;
 		string textureName = GetTextureName();
 		string[] names = Enum.GetNames(TwoDee.AtlasRef[atlasIndex]);
-		bool flag = false;
+		bool hasTexture = false;
 		for (int i = 0; i < names.Length; i++)
 		{
 			// Only switches when the new atlas has the same texture name, ignoring case.
 			if (string.Compare(textureName, names[i], StringComparison.OrdinalIgnoreCase) == 0)
 			{
-				flag = true;
+				hasTexture = true;
 				break;
 			}
 		}
-		if (flag)
+		if (hasTexture)
 		{
 			SetAtlas(atlasIndex);
 			SetTexture(textureName);
