@@ -280,7 +280,7 @@ public class LetterSpacer : MonoBehaviour
         float currentWordWidth = 0f;
         int currentWordSize = 0;
 
-        int yz = 0;//y letters check always
+        int spriteCursor = 0;//y letters check always
         width = 0f;
         fullLineWidth[0] = 0f;
         int spriteCharacterIndex = 0;
@@ -416,7 +416,7 @@ public class LetterSpacer : MonoBehaviour
         int[] arabicLineMappings = GetArabicLineMappings(parseText, wrapCharacterIndexes);
 
         fNewLine = 0;
-        int cZ = 0;
+        int wrapCursor = 0;
         // offset -1, 0 and 1 give left, centred and right alignment: the line starts at -width *
         // (0.5 - offset * 0.5).
         Vector3 pos = -Vector3.right * fullLineWidth[fNewLine] * (0.5f - newOffset * 0.5f);
@@ -444,14 +444,14 @@ public class LetterSpacer : MonoBehaviour
             }
         }
 
-        yz = 0;
+        spriteCursor = 0;
 
         
         for (int i = 0; i < textLength && i < maxCharacters; i++)
         {
-            bool usingSprite = (yz < spriteIndexes.Length && spriteIndexes[yz] == i);
-            // cZ walks wrapCharacterIndexes in ascending order, like the sprite cursor.
-            bool usingWrap = cZ < wrapCharacterIndexes.Length && wrapCharacterIndexes[cZ] == i;
+            bool usingSprite = (spriteCursor < spriteIndexes.Length && spriteIndexes[spriteCursor] == i);
+            // wrapCursor walks wrapCharacterIndexes in ascending order, like spriteCursor.
+            bool usingWrap = wrapCursor < wrapCharacterIndexes.Length && wrapCharacterIndexes[wrapCursor] == i;
 
             // The space at a wrap point is skipped like a newline, so the next line starts at the
             // following word.
@@ -499,7 +499,7 @@ public class LetterSpacer : MonoBehaviour
 
                 if (usingWrap)
                 {
-                    cZ += 1;
+                    wrapCursor += 1;
                 }
                 
                 continue;
@@ -512,9 +512,9 @@ public class LetterSpacer : MonoBehaviour
             {
                 //Sprite Positioning
                 Vector3 spritePos = pos;
-                spritePos.y = base.transform.InverseTransformPoint(tmesh[i].GetComponent<Renderer>().bounds.center).y * ySpritePositioningMultiplier + baseYOffset;
-                sprites[yz].trans.localPosition = spritePos;
-                sprites[yz].trans.localRotation = Quaternion.identity;
+                spritePos.y = transform.InverseTransformPoint(tmesh[i].GetComponent<Renderer>().bounds.center).y * ySpritePositioningMultiplier + baseYOffset;
+                sprites[spriteCursor].trans.localPosition = spritePos;
+                sprites[spriteCursor].trans.localRotation = Quaternion.identity;
             }
 
             float rotation = trans.rotation.eulerAngles.z * Mathf.Deg2Rad;
@@ -527,10 +527,10 @@ public class LetterSpacer : MonoBehaviour
 
             if (usingSprite)
             {
-                pos += Vector3.right * (sprites[yz].GetComponent<Renderer>().bounds.size.x
+                pos += Vector3.right * (sprites[spriteCursor].GetComponent<Renderer>().bounds.size.x
                     + letterSpacing * sizeModWidth + spaceSize * characterSize * sizeModWidth);
 
-                yz++;
+                spriteCursor++;
 
                 if (tmesh[i].text != "~")
                 {

@@ -340,7 +340,7 @@ public class NameMenu : Menu
 				{
 					Done();
 				}
-				else if(e.type == EventType.KeyDown && e.keyCode == 0)
+				else if(e.type == EventType.KeyDown && e.keyCode == KeyCode.None)
 				{
 					text += e.character;
 					SetText(text);

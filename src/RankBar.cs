@@ -25,7 +25,7 @@ public class RankBar : MonoBehaviour {
 	public void SetRank(int rank) {
 		// Ranks 1 to 12 show their tile value as text; anything higher shows an empty title and
 		// the triangle sprite instead.
-		if(rank <= 12) {
+		if(rank <= Threes.kMaxSupportedTiles) {
 			rankTitle.text = "" + Threes.GetValue(rank);
 			rankTitle.forceUpdate = true;
 			tri.visible = false;
@@ -47,12 +47,12 @@ public class RankBar : MonoBehaviour {
 		SetHighlight(false);
 	}
 
-	public void SetHighlight(bool flag) {
+	public void SetHighlight(bool highlighted) {
 		bool isRed = PaletteSwapper.GetCurrentPalette() == PaletteType.Red;
-		Color bgColor = PaletteColors.GetColor(flag ? ThreesColor.TILE_8 : ThreesColor.BLACK);
+		Color bgColor = PaletteColors.GetColor(highlighted ? ThreesColor.TILE_8 : ThreesColor.BLACK);
 		// On the red palette text stays white whether or not the bar is highlighted, so it reads
 		// against either background.
-		Color color = isRed ? Color.white : (flag ? Color.black : Color.white);
+		Color color = isRed ? Color.white : (highlighted ? Color.black : Color.white);
 
 		foreach(TwoDeeSprite t in sprites) {
 			t.color = bgColor;

@@ -51,7 +51,7 @@ public class SimpleButton : MonoBehaviour
 			return;
 		}
 		awoken = true;
-		trans = base.transform;
+		trans = transform;
 		sprite = GetComponent<TwoDeeSprite>();
 		disabled = false;
 		if (text != null)
@@ -90,35 +90,35 @@ public class SimpleButton : MonoBehaviour
 		Rect rect = touchRect;
 		rect.center += (Vector2)trans.position;
 		rect.center -= new Vector2(touchRect.width, touchRect.height) * 0.5f;
-		bool flag = false;
-		bool flag2 = false;
+		bool pressed = false;
+		bool claimed = false;
 		TouchArray slides = VoInput.GetSlides();
-		int num = slides.Count();
+		int slideCount = slides.Count();
 		// Skip all slides while another button owns input.
 		if (currentButton == null || currentButton == this)
 		{
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < slideCount; i++)
 			{
 				Slide slide = slides.Get(i) as Slide;
 				// Normally the touch must both start and still be inside the rect and not be a
 				// flick; while Threes.canMove only the start point counts.
-				bool flag3 = rect.Contains(VoInput.WorldPos(slide.startPos)) && rect.Contains(VoInput.WorldPos(slide.curPos)) && !slide.flick;
+				bool hit = rect.Contains(VoInput.WorldPos(slide.startPos)) && rect.Contains(VoInput.WorldPos(slide.curPos)) && !slide.flick;
 				if (Threes.canMove)
 				{
-					flag3 = rect.Contains(VoInput.WorldPos(slide.startPos));
+					hit = rect.Contains(VoInput.WorldPos(slide.startPos));
 				}
-				if (flag3)
+				if (hit)
 				{
 					slide.consumed = true;
 					// Only the first matching slide drives this button; later ones are still
 					// marked consumed.
-					if (!flag2)
+					if (!claimed)
 					{
-						flag = true;
+						pressed = true;
 						// Selected only on release inside the rect, so dragging off cancels the
 						// press.
 						selected = slide.state == SlideState.END && rect.Contains(VoInput.WorldPos(slide.curPos));
-						flag2 = true;
+						claimed = true;
 						usingSlide = slide;
 						currentButton = this;
 						if (selected && !soundless)
@@ -149,9 +149,9 @@ public class SimpleButton : MonoBehaviour
 			touched = false;
 			Refresh();
 		}
-		if (touched != flag)
+		if (touched != pressed)
 		{
-			touched = flag;
+			touched = pressed;
 			if (touched && !soundless)
 			{
 				VoAudio.Play(VoSingleton<Threes>.I.sound.deepClick, 0.3f, true);
@@ -168,13 +168,13 @@ public class SimpleButton : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Refreshes with touched equal to flag, so a locked button shows its down texture, then clears
+	/// Refreshes with touched equal to locked, so a locked button shows its down texture, then clears
 	/// touched without refreshing again.
 	/// </summary>
-	public void Lock(bool flag)
+	public void Lock(bool locked)
 	{
-		touchable = !flag;
-		touched = flag;
+		touchable = !locked;
+		touched = locked;
 		Refresh();
 		touched = false;
 	}
@@ -183,11 +183,11 @@ public class SimpleButton : MonoBehaviour
 	{
 		if (sprite != null)
 		{
-			sprite.SetTexture((!touched) ? upTexture : downTexture);
+			sprite.SetTexture(touched ? downTexture : upTexture);
 		}
 		if (text != null)
 		{
-			text.position = trans.position + textStart + Vector3.up * ((!touched) ? 0f : textDisplace);
+			text.position = trans.position + textStart + Vector3.up * (touched ? textDisplace : 0f);
 		}
 		// Releasing the press also frees the shared ownership.
 		if (!touched)
@@ -212,8 +212,8 @@ public class SimpleButton : MonoBehaviour
 
 	private void OnDrawGizmos()
 	{
-		Vector3 vector = new Vector3(touchRect.width, touchRect.height, 0f);
+		Vector3 size = new Vector3(touchRect.width, touchRect.height, 0f);
 		Gizmos.color = Color.white;
-		Gizmos.DrawWireCube(base.transform.position + (Vector3)touchRect.center - vector * 0.5f, vector);
+		Gizmos.DrawWireCube(transform.position + (Vector3)touchRect.center - size * 0.5f, size);
 	}
 }

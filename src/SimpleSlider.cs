@@ -39,14 +39,14 @@ public class SimpleSlider : SimpleButton
 				// Offset from the grab point keeps the knob from jumping to the finger.
 				touchOffset = VoInput.WorldPos(usingSlide.startPos) - trans.localPosition;
 			}
-			Vector3 vector = VoInput.WorldPos(usingSlide.curPos) - touchOffset;
-			vector.y = startPos.y;
-			vector.z = startPos.z;
+			Vector3 pos = VoInput.WorldPos(usingSlide.curPos) - touchOffset;
+			pos.y = startPos.y;
+			pos.z = startPos.z;
 			// Clamp assumes endX is at or right of startPos.x.
-			vector.x = Mathf.Clamp(vector.x, startPos.x, endX);
-			trans.localPosition = vector;
+			pos.x = Mathf.Clamp(pos.x, startPos.x, endX);
+			trans.localPosition = pos;
 			// percentage runs from startPos.x to endX, e.g. start 0, end 4, x 1 gives 0.25.
-			percentage = VoHelp.Delerp(startPos.x, endX, vector.x);
+			percentage = VoHelp.Delerp(startPos.x, endX, pos.x);
 			sliding = true;
 		}
 		else
