@@ -298,7 +298,7 @@ public class AnimTile : Tile
 
 			// Ranks above 12 get an empty layout from GetData, so only the final-card art on slot
 			// 0 is shown, raised by 27 units.
-			if (rank > 12)
+			if (rank > Threes.kMaxSupportedTiles)
 			{
 				resetAtlas = true;
 				sprites[0].SetTexture("ThreesAtlasPre", "end_finalCard");
@@ -307,7 +307,7 @@ public class AnimTile : Tile
 				sprites[0].Commit();
 			}
 			
-			numColor = rank > 12 ? Color.white : Color.black;
+			numColor = rank > Threes.kMaxSupportedTiles ? Color.white : Color.black;
 			num.color = numColor;
 			
 			int j = 0;
@@ -383,7 +383,7 @@ public class AnimTile : Tile
 	
 	public void SetSprite()
 	{
-		if (rank > 0 && rank <= 12)
+		if (rank > 0 && rank <= Threes.kMaxSupportedTiles)
 		{
 			FaceLayout.FaceData data = GetData();
 			
@@ -471,7 +471,7 @@ public class AnimTile : Tile
 	
 	public override bool PlayAnimation(string aniName, float timeScale = 1f, bool flip = false)
 	{
-		if (rank <= 0 || rank > 12)
+		if (rank <= 0 || rank > Threes.kMaxSupportedTiles)
 		{
 			faceAnim.Stop();
 			return false;
@@ -530,7 +530,7 @@ public class AnimTile : Tile
 	
 	public override void SetupAnimation(string aniName, bool flip = false)
 	{
-		if (rank <= 0 || rank > 12)
+		if (rank <= 0 || rank > Threes.kMaxSupportedTiles)
 		{
 			faceAnim.Stop();
 			return;
@@ -539,20 +539,20 @@ public class AnimTile : Tile
 		flipped = flip;
 		
 		// Layout indices are 0-based by rank and animation indices 1-based, both capped at 12.
-		FaceLayout.FaceData data = VoSingleton<FaceLayout>.I.data[Mathf.Min(rank - 1, 11)];
+		FaceLayout.FaceData data = VoSingleton<FaceLayout>.I.data[Mathf.Min(rank - 1, Threes.kMaxSupportedTiles - 1)];
 		FaceLayout.LayoutData layout = data.allLayouts[GetLayoutIndex(aniName)];
 		
-		Threes.Animations ani = Threes.I.animations[Mathf.Min(rank, 12)];
+		Threes.Animations ani = Threes.I.animations[Mathf.Min(rank, Threes.kMaxSupportedTiles)];
 		
 		OwnData(face, layout, true, flip);
 		
-		faceAnim.animationName = "ani_rank" + Mathf.Min(rank, 12) + "_" + aniName;
+		faceAnim.animationName = "ani_rank" + Mathf.Min(rank, Threes.kMaxSupportedTiles) + "_" + aniName;
 		faceAnim.numFrames = ani.allData[GetAnimationIndex(aniName)];
 	}
 	
 	private FaceLayout.FaceData GetData()
 	{
-		if (rank > 12)
+		if (rank > Threes.kMaxSupportedTiles)
 		{
 			return new FaceLayout.FaceData
 			{
@@ -571,12 +571,12 @@ public class AnimTile : Tile
 			};
 		}
 		
-		return VoSingleton<FaceLayout>.I.data[Mathf.Min(rank - 1, 11)];
+		return VoSingleton<FaceLayout>.I.data[Mathf.Min(rank - 1, Threes.kMaxSupportedTiles - 1)];
 	}
 	
 	public override void GotoAnimationP(float p)
 	{
-		if (rank <= 0 || rank > 12)
+		if (rank <= 0 || rank > Threes.kMaxSupportedTiles)
 		{
 			faceAnim.Stop();
 			return;

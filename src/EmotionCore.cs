@@ -190,7 +190,7 @@ public class EmotionCore : VoSingleton<EmotionCore> {
 				if (checkSlot.value != currentSlot.value) continue;
 				
 				// Tiles at the value of rank 12 never get a merge glance.
-				if (currentSlot.value == Threes.GetValue(12)) continue;
+				if (currentSlot.value == Threes.GetValue(Threes.kMaxSupportedTiles)) continue;
 				
 				if (checkSlot.tile == null) continue;
 				
@@ -295,7 +295,7 @@ public class EmotionCore : VoSingleton<EmotionCore> {
 		AudioSource source = null;
 		
 		if (numPlays == 0) {
-			source = VoiceCore.profiles[Mathf.Min(rank, 12)].Play(emote);
+			source = VoiceCore.profiles[Mathf.Min(rank, Threes.kMaxSupportedTiles)].Play(emote);
 		} else if (numPlays == 1 && useAudio) {
 			source = VoAudio.Play(useAudio.clip, VoSingleton<EmotionCore>.I.voiceVolume, true);
 		}

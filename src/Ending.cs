@@ -111,13 +111,13 @@ public class Ending : MonoBehaviour {
 			if (currentP > 0.1f) {
 				// Tile faces follow the fade: above 0.1 they move to the glance, capped at 0.99 so
 				// the clip never reaches its end.
-				bool second = currentTile.PlayAnimation("nextV");
+				bool playing = currentTile.PlayAnimation("nextV");
 				
-				if (second)
+				if (playing)
 					currentTile.faceAnim.GotoP(Mathf.Min(currentP * 2.0f, 0.99f));
 			} else {
-				bool first = currentTile.PlayAnimation("nextV");
-				if (first) currentTile.faceAnim.GotoP(0);
+				bool playing = currentTile.PlayAnimation("nextV");
+				if (playing) currentTile.faceAnim.GotoP(0);
 			}
 		}
 	}

@@ -256,7 +256,7 @@ public class FirstScene : VoSingleton<FirstScene> {
 					if(oldVersion == "1.0.1" || oldVersion == string.Empty) {
 						VoRemember.CryptoInt("EarnedScoreValueScore",VoRemember.Int("EarnedScoreValueScore"));
 						VoRemember.CryptoInt("EarnedScoreValueRank",VoRemember.Int("EarnedScoreValueRank"));
-						for(int q = 1 ; q <= 12 ; q++) {
+						for(int q = 1 ; q <= Threes.kMaxSupportedTiles ; q++) {
 							// Only the RecordMost values may go to the cloud; all other migrated
 							// keys stay local.
 							VoRemember.onlyLocalSave = false;
@@ -266,7 +266,7 @@ public class FirstScene : VoSingleton<FirstScene> {
 						}
 						if(VoRemember.Bool("InProgress")) {
 							// A saved board has 16 cells, copied only when a game is in progress.
-							for(int q = 0 ; q < 16 ; q++) {
+							for(int q = 0 ; q < Threes.kMaxGridLength ; q++) {
 								VoRemember.CryptoInt("Grid"+q,VoRemember.Int("Grid"+q));
 							}
 							VoRemember.CryptoInt("NextValue",VoRemember.Int("NextValue"));
@@ -390,7 +390,7 @@ public class FirstScene : VoSingleton<FirstScene> {
 		VoBinding.GoogleTakeoff("UA-00000000-0");
 		// Ranks above 12 have no achievement; each rank from 1 to the record reports its own.
 		for(int q = 1 ; q <= VoRemember.Int("RecordRank") ; q++) {
-			if(q <= 12) {
+			if(q <= Threes.kMaxSupportedTiles) {
 				string achName = "Make"+Threes.GetValue(q);
 				VoSingleton<GooglePlayData>.I.ReportAchievement(achName, 100f);
 			}

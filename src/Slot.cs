@@ -43,7 +43,7 @@ public class Slot {
 		team = 0;
 	}
 
-	public void Highlight(bool flag) {
+	public void Highlight(bool highlighted) {
 	}
 
 	/* Returns whether this slot holds no value (type == SlotType.EMPTY) */

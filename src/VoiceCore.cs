@@ -9,8 +9,8 @@ public class VoiceCore : VoSingleton<VoiceCore>
 	{
 		base.Awake();
 		// Size 13 so ranks 1 to 12 index directly; slot 0 stays null.
-		profiles = new VoiceProfile[13];
-		for (int i = 1; i <= 12; i++)
+		profiles = new VoiceProfile[Threes.kMaxSupportedTiles + 1];
+		for (int i = 1; i <= Threes.kMaxSupportedTiles; i++)
 		{
 			profiles[i] = new VoiceProfile();
 			profiles[i].name = VoHelp.PrependZeroes(Threes.GetValue(i), 4);
@@ -23,25 +23,25 @@ public class VoiceCore : VoSingleton<VoiceCore>
 
 	private VoiceOptions GetVariations(int rank, string rankName, string typeName)
 	{
-		List<AudioClip> list = new List<AudioClip>();
-		int num = 1;
+		List<AudioClip> found = new List<AudioClip>();
+		int clipNumber = 1;
 		while (true)
 		{
 			// Clips are numbered from 1 with no gaps; the first missing number ends the list, so a
 			// gap hides later clips.
-			string path = "Voices/" + rankName + "_" + typeName + "_" + num;
+			string path = "Voices/" + rankName + "_" + typeName + "_" + clipNumber;
 			AudioClip audioClip = Resources.Load(path) as AudioClip;
 			if (audioClip == null)
 			{
 				break;
 			}
-			list.Add(audioClip);
-			num++;
+			found.Add(audioClip);
+			clipNumber++;
 		}
 		return new VoiceOptions
 		{
 			rank = rank,
-			clips = list.ToArray()
+			clips = found.ToArray()
 		};
 	}
 }

@@ -22,24 +22,24 @@ public class VoiceOptions
 
 	public AudioSource Play(bool isRepetition)
 	{
-		int num = clips.Length;
-		if (num == 0)
+		int count = clips.Length;
+		if (count == 0)
 		{
 			return null;
 		}
-		thisVariation = UnityEngine.Random.Range(0, num);
+		thisVariation = UnityEngine.Random.Range(0, count);
 		if (isRepetition)
 		{
 			// With a single clip a repeat can't be varied, so nothing plays rather than replaying
 			// it.
-			if (num == 1)
+			if (count == 1)
 			{
 				return null;
 			}
-			// Rerolls until different; terminates because num is at least 2 here.
+			// Rerolls until different; terminates because count is at least 2 here.
 			while (thisVariation == lastVariation)
 			{
-				thisVariation = UnityEngine.Random.Range(0, num);
+				thisVariation = UnityEngine.Random.Range(0, count);
 			}
 		}
 		// Only updated on a successful play, so a skipped repeat keeps the previous history.

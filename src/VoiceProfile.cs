@@ -41,7 +41,7 @@ public class VoiceProfile
 		VoiceOptions.thisVoice = name;
 		VoiceOptions.thisEmote = emote;
 		// A repeat means the same rank name and emote as the last clip actually played.
-		bool flag = name == VoiceOptions.lastVoice && emote == VoiceOptions.lastEmote;
-		return voiceOptions.Play(flag);
+		bool isRepetition = name == VoiceOptions.lastVoice && emote == VoiceOptions.lastEmote;
+		return voiceOptions.Play(isRepetition);
 	}
 }
