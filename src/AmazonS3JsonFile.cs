@@ -301,12 +301,12 @@ public class AmazonS3JsonFile
 		{
 			if (jsonText != null)
 			{
-				System.Object obj = MiniJSON.Json.Deserialize(jsonText);		
+				System.Object parsed = MiniJSON.Json.Deserialize(jsonText);		
 		
 				// A JSON root that is not an object, such as an array, counts as a failed parse.
-				if(obj is Dictionary<string, object>)
+				if(parsed is Dictionary<string, object>)
 				{
-					jsonDict = (Dictionary<string, object>) obj; 
+					jsonDict = (Dictionary<string, object>) parsed; 
 					parseSuccess = true;
 				}
 			}

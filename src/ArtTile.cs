@@ -19,7 +19,7 @@ public class ArtTile : Tile
 	/// Rebinds this tile to a new slot, or to a rigged value when the slot is null, then picks
 	/// artwork for number tiles only.
 	/// </summary>
-	public override void SetSlot(Slot newSlot, int rigVal = 0, SlotType rigType = 0)
+	public override void SetSlot(Slot newSlot, int rigVal = 0, SlotType rigType = SlotType.EMPTY)
 	{
 		// Only clear the old slot's back-reference if it still points here, so a tile that already
 		// took the slot is not unlinked.

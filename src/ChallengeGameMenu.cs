@@ -115,7 +115,7 @@ public class ChallengeMenu : Menu
 		activeChallenges = 2;
 		
 		//most cards
-		for (int i=1; i<=12; ++i)
+		for (int i=1; i<=Threes.kMaxSupportedTiles; ++i)
 		{
 			int current = VoSingleton<Threes>.I.CountRanks(i);
 			string leaderboardId = "MostRank" + i;

@@ -67,8 +67,7 @@ public class ChallengeItem : MonoBehaviour
 		int count = 1;
 		if (GameCenterData.loggedIn && GameCenterData.challengeData.ContainsKey(leaderboardId))
 		{
-			var list = GameCenterData.challengeData[leaderboardId];
-			foreach(var entry in list)
+			foreach(var entry in GameCenterData.challengeData[leaderboardId])
 			{
 				// Challenge entries from players missing in friendData are skipped and do not use
 				// a slot.

@@ -47,10 +47,8 @@ public class Menu : MonoBehaviour
 		buttonsFound = true;
 
 		// SimpleButton leaves selected set after the release, so it is cleared here, once per press.
-		SimpleButton[] current = buttons;
-		for (int i = 0; i < current.Length; i++)
+		foreach (SimpleButton button in buttons)
 		{
-			SimpleButton button = current[i];
 			if (button != null && button.selected)
 			{
 				button.selected = false;

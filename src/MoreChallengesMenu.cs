@@ -87,7 +87,7 @@ public class MoreChallengesMenu : Menu
 		activeChallenges = 2;
 		
 		//most cards
-		for (int i=1; i<=12; ++i)
+		for (int i=1; i<=Threes.kMaxSupportedTiles; ++i)
 		{
 			string leaderboardId = "MostRank" + i;
 			int highest = VoRemember.CryptoInt("RecordMost" + i);

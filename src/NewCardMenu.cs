@@ -229,7 +229,7 @@ public class NewCardMenu : Menu
 		
 		while(fx.IsAlive())
 		{
-			yield return (object)0;
+			yield return 0;
 			if(!fadingOut)
 				yield break;
 		}

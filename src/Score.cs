@@ -29,12 +29,12 @@ public class Score {
 	}
 
 	public void Load(string board, int place, string device = "") {
-		Load1 (ref device, ref board);
+		NullArgsToEmpty(ref device, ref board);
 
 		string suffix = "";
-		Load2 (ref device, ref board, ref place, ref suffix);
+		SetDeviceAndSuffix(ref device, ref board, ref place, ref suffix);
 
-		Load2A ();
+		ClearValues();
 
 		// An empty device means this device's own score; its keys end in the local device id and
 		// are read with local-only saving.
@@ -42,7 +42,7 @@ public class Score {
 			LoadLocal(ref suffix);
 		} else {
 			string key = "";
-			Load3 (ref key, ref suffix);
+			MakeKey(ref key, ref suffix);
 
 			// Scores of other devices are read only on store builds that sync to the cloud;
 			// otherwise the score stays empty and loadSucceeded false.
@@ -56,20 +56,20 @@ public class Score {
 		}
 	}
 
-	private void Load1(ref string device, ref string board) {
+	private void NullArgsToEmpty(ref string device, ref string board) {
 		if(device == null) device = "";
 		if(board == null) board = "";
 	}
 
-	private void Load2(ref string device, ref string board, ref int place, ref string suffix) {
+	private void SetDeviceAndSuffix(ref string device, ref string board, ref int place, ref string suffix) {
 		local = device.Length == 0;
 		device = local ? VoDevices.localId : device;
 
 		suffix = board + place + device;
 	}
 
-	private void Load2A() {
-		values = new int[16];
+	private void ClearValues() {
+		values = new int[Threes.kMaxGridLength];
 	}
 
 	private void LoadLocal(ref string suffix) {
@@ -79,39 +79,39 @@ public class Score {
 		VoRemember.onlyLocalSave = false;
 	}
 
-	private void Load3(ref string key, ref string suffix) {
+	private void MakeKey(ref string key, ref string suffix) {
 		key = "score" + suffix;
 	}
 
-	private void Load4(ref string key) {
+	private void LoadScoreString(ref string key) {
 		string scoreString = "";
 		if(scoreString == null) scoreString = "";
 
 		loadSucceeded = Parse (scoreString);
 	}
 
-	private void Load5(ref string key) {
+	private void LoadStartString(ref string key) {
 		string startKey = "";
 		string startString = "";
 
-		Load5A (ref key, ref startKey);
-		Load5B (ref startKey, ref startString);
-		Load5C (ref startString);
-		Load5D (ref startString);
+		MakeStartKey(ref key, ref startKey);
+		ReadStartString(ref startKey, ref startString);
+		NullStartToEmpty(ref startString);
+		ApplyStartTime(ref startString);
 	}
 
-	private void Load5A(ref string key, ref string startKey) {
+	private void MakeStartKey(ref string key, ref string startKey) {
 		startKey = key + "StartTime";
 	}
 
-	private void Load5B(ref string startKey, ref string startString) {
+	private void ReadStartString(ref string startKey, ref string startString) {
 	}
 
-	private void Load5C(ref string startString) {
+	private void NullStartToEmpty(ref string startString) {
 		if(startString == null) startString = "";
 	}
 
-	private void Load5D(ref string startString) {
+	private void ApplyStartTime(ref string startString) {
 		LoadStartTime(startString);
 	}
 
@@ -141,7 +141,7 @@ public class Score {
 		scoreString += score + ";";
 		scoreString += rank + ";";
 
-		for(int i = 0; i < 16; i++) {
+		for(int i = 0; i < Threes.kMaxGridLength; i++) {
 			scoreString += values[i] + ",";
 		}
 
@@ -162,7 +162,7 @@ public class Score {
 			name = "CORRUPTED";
 			score = 0;
 			rank = 0;
-			values = new int[16];
+			values = new int[Threes.kMaxGridLength];
 
 			return true;
 		}
@@ -171,10 +171,10 @@ public class Score {
 		score = int.Parse(components[1]);
 		rank = int.Parse(components[2]);
 
-		values = new int[16];
+		values = new int[Threes.kMaxGridLength];
 		string[] valueStrings = components[3].Split(","[0]);
 		// Extra values past 16 are ignored and missing ones stay 0.
-		for(int i = 0; i < valueStrings.Length && i < 16; i++) {
+		for(int i = 0; i < valueStrings.Length && i < Threes.kMaxGridLength; i++) {
 			values[i] = int.Parse(valueStrings[i]);
 		}
 

@@ -77,12 +77,12 @@ public class ScoreGraph : MonoBehaviour {
 
 		int maxScore = Mathf.Max(Stats.GetMaxScore(), curScore);
 		// Keeping maxScore at least 1000 keeps its log well above zero for the axis scaling.
-		maxScore = Mathf.Max(maxScore, kMaxDisplayedGames);
+		maxScore = Mathf.Max(maxScore, 1000);
 		// The low end of the axis is the smallest of 100 times ln(max), max minus 2000 and 90% of
 		// the current score, but never below 10; e.g. max 5000 and current 3000 give min(852,
 		// 3000, 2700) = 852.
 		int minScore = (int)Mathf.Min(Mathf.Log(maxScore) * 100, maxScore - 2000, curScore * 0.9f);
-		minScore = (int)Mathf.Max(minScore, 10);
+		minScore = Mathf.Max(minScore, 10);
 		if(BuildManager.variant == BuildVariant.Tumblr) minScore = 20;
 
 		int numLabels = axisLabels.Length;

@@ -114,15 +114,15 @@ public class Scoreboard {
 			}
 
 			// Only a game past rank 12 with both start and end times known counts as a speed run.
-			if(score.rank > 12) {
+			if(score.rank > Threes.kMaxSupportedTiles) {
 				if(score.startTimestamp != default(DateTime)) {
 					if(score.endTimestamp != default(DateTime)) {
 						TimeSpan time = score.endTimestamp - score.startTimestamp;
 						// Speed runs go to Google Play in milliseconds but to GameCircle in
 						// seconds.
-						var dwrd = time.TotalMilliseconds;
+						var milliseconds = time.TotalMilliseconds;
 
-						GooglePlayData.I.ReportScore((long)dwrd, "SpeedRun");
+						GooglePlayData.I.ReportScore((long)milliseconds, "SpeedRun");
 					}
 				}
 			}
@@ -138,13 +138,13 @@ public class Scoreboard {
 				}
 			}
 
-			if(score.rank > 12) {
+			if(score.rank > Threes.kMaxSupportedTiles) {
 				if(score.startTimestamp != default(DateTime)) {
 					if(score.endTimestamp != default(DateTime)) {
 						TimeSpan time = score.endTimestamp - score.startTimestamp;
-						var dwrd = time.TotalSeconds;
+						var seconds = time.TotalSeconds;
 
-						GameCircleData.I.ReportScore((long)dwrd, "SpeedRun");
+						GameCircleData.I.ReportScore((long)seconds, "SpeedRun");
 					}
 				}
 			}

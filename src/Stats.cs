@@ -180,7 +180,7 @@ public class Stats {
 
 		/* Initialize variables */
 		int curIndex = -1;
-		int score = 0;
+		int rank = 0;
 		int testScore = 0;
 
 		maxScore = 0;
@@ -191,11 +191,11 @@ public class Stats {
 		do {
 			curIndex++;
 			testScore = VoRemember.Int(oppPre + curIndex + oppScoreKey);
-			score = VoRemember.Int(oppPre + curIndex + oppRankKey);
+			rank = VoRemember.Int(oppPre + curIndex + oppRankKey);
 
-			if(testScore != 0 && score != 0) {
+			if(testScore != 0 && rank != 0) {
 				scores.Add(testScore);
-				ranks.Add(score);
+				ranks.Add(rank);
 				numGames++;
 			}
 		} while(curIndex < playCount || testScore != 0);

@@ -18,9 +18,9 @@ public class StatusBar
         // The flag is raised only around this read so the setting stays on this device, then
         // lowered so later saves behave as usual.
         VoRemember.onlyLocalSave = true;
-        bool a = VoRemember.Bool("StatusState");
+        bool state = VoRemember.Bool("StatusState");
         VoRemember.onlyLocalSave = false;
-        return a;
+        return state;
     }
 
     public static void SetState(bool state)
@@ -99,8 +99,7 @@ public class TallScreenOffset : MonoBehaviour
 
         if (GameCamera.IsIPhoneX()) offset += iphoneXOffset;
         if (name == "MidGameTopBar") Debug.Log(name + ": Calc " + returnToOrigin + " ~ " + offset);
-        Vector3 vector = new Vector3(trans.localPosition.x, originalY + offset, trans.localPosition.z);
-        trans.localPosition = vector;
+        trans.localPosition = new Vector3(trans.localPosition.x, originalY + offset, trans.localPosition.z);
 
         orientation = GameCamera.GetOrientation();
         saveWidth = Screen.width;

@@ -99,14 +99,14 @@ public class Triangulous : MonoBehaviour {
 		waitTime = Random.Range( 3.0f, 10.0f );
 	}
 
-	public Vector3 GetWallPoint (int moveDir, float p) {
+	public Vector3 GetWallPoint (int wall, float p) {
 		Vector3 position = Vector3.forward * kDepth;
 		float w = GameCamera.GetWidth();
 		float h = GameCamera.GetHeight();
 		// Offset of 120 keeps wall points past the screen edge, so the creature enters and leaves
 		// unseen.
 		float o = 120.0f;
-		switch (moveDir) {
+		switch (wall) {
 		case 1:
 			position.x = w*0.5f + o;
 			position.y = Mathf.Lerp(-h*0.5f, h*0.5f, p);
