@@ -384,7 +384,7 @@ public class Threes : VoSingleton<Threes> {
 		
 		state = GameState.PLAYING;
 		if (BuildManager.type == BuildType.AMAZON) {
-			if(headTrackingEnabled &! shortBoard)
+			if(headTrackingEnabled && !shortBoard)
 				headTrackingSettings.ShowIndicator();
 			else
 				headTrackingSettings.HideIndicator();
